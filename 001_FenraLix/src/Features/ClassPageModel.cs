@@ -1,0 +1,51 @@
+using FenraLix.AppResources;
+using FenraLix.Core.Exceptions;
+using FenraLix.Extensions;
+using FenraLix.MessageBus;
+using FenraLix.Model.Enum;
+using FenraLix.Models;
+using FenraLix.Service.ModelTranslation;
+using FenraLix.Service.Timetable;
+using FenraLix.SharedServices;
+using FenraLix.Utilities;
+using Xamarin.Forms;
+using PageModelMap = FenraLix.ViewModels.PageModelMap;
+
+namespace FenraLix.Features
+{
+    /// <summary>
+    /// Page model that shows a single class. The page binds to SelectedClass.CourseName.
+    /// </summary>
+    public class ClassPageModel : FreshMvvm.FreshBasePageModel
+    {
+        ClassModel _selectedClass;
+
+        public ClassModel SelectedClass
+        {
+            get => _selectedClass;
+            set
+            {
+                if (Equals(_selectedClass, value))
+                {
+                    return;
+                }
+
+                _selectedClass = value;
+                RaisePropertyChanged(nameof(SelectedClass));
+            }
+        }
+
+        public ClassPageModel()
+        {
+        }
+
+        public override void Init(object initData)
+        {
+            base.Init(initData);
+
+            // The as cast leaves SelectedClass null for any init data that is not a ClassModel.
+            // The bound label then shows empty text instead of throwing.
+            SelectedClass = initData as ClassModel;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FenraLix.Features
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ItHelpDeskPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// ReSharper disable once CheckNamespace
+
+namespace FenraLix.Core
+{
+    public class BetaSettings : Settings
+    {
+    }
+}

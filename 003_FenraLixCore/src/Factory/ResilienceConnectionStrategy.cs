@@ -1,0 +1,96 @@
+using Polly;
+using Polly.CircuitBreaker;
+using Polly.Retry;
+using Polly.Wrap;
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using FenraLix.Core.Exceptions;
+
+namespace FenraLix.Core.Factory
+{
+    public class ResilienceConnectionStrategy : IConnectionStrategy
+    {
+        private readonly AsyncCircuitBreakerPolicy _circuitBreakerPolicy;
+
+        private readonly AsyncRetryPolicy _retryPolicy;
+
+        private readonly AsyncPolicyWrap _policyWrap;
+
+        public AppHttpException AppException { get; set; }
+
+        public ResilienceConnectionStrategy()
+        {
+            var httpStatusCodesWorthRetrying = new[]
+            {
+                HttpStatusCode.RequestTimeout, // 408
+                HttpStatusCode.InternalServerError, // 500
+                HttpStatusCode.BadGateway, // 502
+                HttpStatusCode.ServiceUnavailable, // 503
+                HttpStatusCode.GatewayTimeout // 504
+            };
+
+            _circuitBreakerPolicy = Policy
+                .Handle<AppHttpException>(response => httpStatusCodesWorthRetrying.Contains(response.StatusCode))
+                .CircuitBreakerAsync(2, TimeSpan.FromSeconds(5),
+                (ex, duration) =>
+                {
+                    AppException = (AppHttpException)ex;
+
+                    // On Break.
+                },
+                () =>
+                {
+                    AppException = null;
+
+                    // On Reset.
+                });
+
+            _retryPolicy = Policy
+                .Handle<AppHttpException>(response => httpStatusCodesWorthRetrying.Contains(response.StatusCode))
+                .WaitAndRetryAsync(new[]
+                {
+                    TimeSpan.FromSeconds(1),
+                    TimeSpan.FromSeconds(2),
+                    TimeSpan.FromSeconds(3)
+                },
+                (exception, timespan) =>
+                {
+                    if (timespan == TimeSpan.FromSeconds(3))
+                    {
+                        AppException = (AppHttpException)exception;
+                        Debug.WriteLine("Max Retries Attempted");
+                    }
+                    else
+                    {
+                        AppException = null;
+                    }
+
+                });
+
+            _policyWrap = Policy.WrapAsync(_circuitBreakerPolicy, _retryPolicy);
+        }
+
+        public async Task ExecuteWithCircuitBreaker(Func<Task> action)
+        {
+            if (_circuitBreakerPolicy.CircuitState == CircuitState.HalfOpen)
+            {
+                _circuitBreakerPolicy.Reset();
+            }
+
+            await _circuitBreakerPolicy.ExecuteAsync(() => action.Invoke());
+        }
+
+        public async Task ExecuteWithWaitRetryPolicy(Func<Task> action)
+        {
+            await _retryPolicy.ExecuteAsync(() => action.Invoke());
+        }
+
+        public async Task ExecuteWithPolicyWrap(Func<Task> action)
+        {
+            await _policyWrap.ExecuteAsync(() => action.Invoke());
+        }
+    }
+}
