@@ -155,6 +155,15 @@ namespace FenraLix.Core.Factory
                             HandleErrorForResiliencePolicy(finalResult, _connectionStrategy);
                         });
                         break;
+
+                    default:
+                        await _connectionStrategy.ExecuteWithRetryAndTimeout(resilienceStrategy, async () =>
+                        {
+                            finalResult = await _restClient.ExecuteTaskAsync<T>(_request);
+
+                            HandleErrorForResiliencePolicy(finalResult, _connectionStrategy);
+                        });
+                        break;
                 }
 
                 // Reached only if the policy completed without throwing; a 204 reply returns

@@ -16,6 +16,8 @@ namespace FenraLix.Core.Factory
 
         Task ExecuteWithPolicyWrap(Func<Task> action);
 
+        Task ExecuteWithRetryAndTimeout(ResilienceStrategy strategy, Func<Task> action);
+
         /// <summary>
         /// When set, this exception is thrown instead of a freshly built one for error statuses.
         /// </summary>

@@ -1,8 +1,10 @@
 using Polly;
 using Polly.CircuitBreaker;
 using Polly.Retry;
+using Polly.Timeout;
 using Polly.Wrap;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
@@ -18,6 +20,8 @@ namespace FenraLix.Core.Factory
         private readonly AsyncRetryPolicy _retryPolicy;
 
         private readonly AsyncPolicyWrap _policyWrap;
+
+        private readonly Dictionary<ResilienceStrategy, IAsyncPolicy> _retryAndTimeoutPolicies;
 
         public AppHttpException AppException { get; set; }
 
@@ -71,6 +75,25 @@ namespace FenraLix.Core.Factory
                 });
 
             _policyWrap = Policy.WrapAsync(_circuitBreakerPolicy, _retryPolicy);
+
+            // Each attempt gets the time limit; the retries wait the given seconds in between.
+            IAsyncPolicy RetryAndTimeout(int timeoutSeconds, params int[] waitSeconds) => Policy.WrapAsync(
+                Policy.Handle<AppHttpException>(response => httpStatusCodesWorthRetrying.Contains(response.StatusCode))
+                    .Or<TimeoutRejectedException>()
+                    .WaitAndRetryAsync(waitSeconds.Select(x => TimeSpan.FromSeconds(x))),
+                Policy.TimeoutAsync(TimeSpan.FromSeconds(timeoutSeconds), TimeoutStrategy.Pessimistic));
+
+            _retryAndTimeoutPolicies = new Dictionary<ResilienceStrategy, IAsyncPolicy>
+            {
+                // A quick check the user waits on: one short try.
+                { ResilienceStrategy.Touch, RetryAndTimeout(10) },
+                { ResilienceStrategy.Default, RetryAndTimeout(20, 1) },
+                { ResilienceStrategy.Moderate, RetryAndTimeout(30, 1, 2) },
+                // Many items: longer attempts.
+                { ResilienceStrategy.Long, RetryAndTimeout(60, 1, 2, 3) },
+                // Slow back-end systems: the longest attempts and waits.
+                { ResilienceStrategy.HighLatency, RetryAndTimeout(90, 2, 4) }
+            };
         }
 
         public async Task ExecuteWithCircuitBreaker(Func<Task> action)
@@ -91,6 +114,11 @@ namespace FenraLix.Core.Factory
         public async Task ExecuteWithPolicyWrap(Func<Task> action)
         {
             await _policyWrap.ExecuteAsync(() => action.Invoke());
+        }
+
+        public async Task ExecuteWithRetryAndTimeout(ResilienceStrategy strategy, Func<Task> action)
+        {
+            await _retryAndTimeoutPolicies[strategy].ExecuteAsync(() => action.Invoke());
         }
     }
 }

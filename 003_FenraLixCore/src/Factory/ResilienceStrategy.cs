@@ -7,6 +7,14 @@ namespace FenraLix.Core.Factory
     {
         CircuitBreaker,
         WaitAndRetry,
-        MultiplePolicies
+        MultiplePolicies,
+
+        // Retry with a time limit on each attempt, from the quickest check to the slowest call:
+        // ResilienceConnectionStrategy sets the limits.
+        Touch,
+        Default,
+        Moderate,
+        Long,
+        HighLatency
     }
 }

@@ -1,0 +1,9 @@
+namespace FenraLix.Model.Repository.Interface
+{
+    /// <summary>
+    /// Marks a repository.
+    /// </summary>
+    public interface IRepository
+    {
+    }
+}
