@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using FreshMvvm;
 using Newtonsoft.Json;
 using FenraLix.Features;
-using FenraLix.Managers;
+using FenraLix.Configuration;
 using FenraLix.Core;
 using FenraLix.NavigationContainers;
 using FenraLix.NavigationServices;
@@ -22,7 +22,45 @@ namespace FenraLix
 {
     public partial class App : Application
     {
-        
+        /// <summary>
+        /// The signed-in user and the session's state, shared by the page models.
+        /// </summary>
+        public static GlobalInitData GlobalInitData { get; set; } = new GlobalInitData();
+
+        /// <summary>
+        /// The parent window for the sign-in page; the platform head sets it.
+        /// </summary>
+        public static object UIParent { get; set; }
+
+        /// <summary>
+        /// The screen's width; the platform head sets it.
+        /// </summary>
+        public static int ScreenWidth { get; set; } = 360;
+
+        /// <summary>
+        /// launchMessage is the notification the app was started from, if any.
+        /// </summary>
+        public App(MessageCenterTypes launchMessage = null)
+        {
+            InitializeComponent();
+
+            IoCConfiguration.Register();
+            ModelMapping.SetUp();
+            AppData.InitAuthClient();
+
+            MainPage = Bootstrapper.CreatePage(launchMessage);
+        }
+
+        protected override void OnStart()
+        {
+            // Not awaited: the check tells its subscribers when it is done.
+            _ = Bootstrapper.CheckIsValidAppVersion();
+        }
+
+        protected override void OnResume()
+        {
+            _ = Bootstrapper.CheckIsValidAppVersion();
+        }
 
 #pragma warning disable RCS1213 // Remove unused member declaration.
 
@@ -36,7 +74,7 @@ namespace FenraLix
         {
             // Logout must finish before MainPage is replaced, otherwise it could act on the new
             // page's navigation stacks.
-            await FenraLix.Extensions.PageDirector.Logout(null, localDbStorage, isForcedLogout: false, clearNavStacks: true);
+            await FenraLix.Extensions.PageDirector.Logout(null, localDbStorage, alert: false, isFromBiometrics: true);
 
             Page logoutPage = FreshPageModelResolver.ResolvePageModel<FenraLix.Features.LogoutPageModel>(new FenraLix.Features.InitData.LogoutPageInitData() { LabelMessage = "Your Biometrics did not work properly.\nPlease login again.", IsBioMetricsFailure = true });
             FreshNavigationContainer logoutNavigationPage = new FreshNavigationContainer(logoutPage, FenraLix.NavigationContainers.NavigationStacks.LogoutNavigationStack);

@@ -25,5 +25,10 @@ namespace FenraLix.Core
         public virtual string AirshipFcmSenderId { get; } = "<fcm-sender-id>";
 
         public virtual string[] DefaultScopes { get; } = { "User.Read" };
+
+        /// <summary>
+        /// Microsoft Graph's profile of the signed-in user.
+        /// </summary>
+        public virtual string GraphApiEndpoint { get; } = "https://graph.microsoft.com/v1.0/me";
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using AutoMapper;
 using FenraLix.Model.DTO;
 using FenraLix.Model.Models;
@@ -20,6 +21,13 @@ namespace FenraLix.Configuration
         public static void SetUp()
         {
             Mapper.Initialize(cfg => {
+                // Pairs that the page models map and no CreateMap below declares are made on
+                // first use.
+                cfg.CreateMissingTypeMaps = true;
+                // Members map by their whole names. Splitting names to flatten nested members
+                // makes AutoMapper search LINQ's extension methods, which fails on newer runtimes.
+                cfg.DestinationMemberNamingConvention = new WholeNameConvention();
+
                 cfg.CreateMap<UserTypeModel, UserTypeDto>();
 
                 cfg.CreateMap<EmulateModel, EmulateDto>();
@@ -99,7 +107,7 @@ namespace FenraLix.Configuration
                 cfg.CreateMap<FeesDataItemModel, LibraryFeeModel>()
                 .ForMember(dest => dest.Amount, opt =>
                 {
-                    opt.ResolveUsing<double>((src) =>
+                    opt.MapFrom<double>((src, dest) =>
                     {
                         // Double.TryParse uses the current culture, so "1,50" and "1.50" can parse
                         // differently from one device locale to another.
@@ -111,13 +119,25 @@ namespace FenraLix.Configuration
                 {
                     // An unparsable or missing date maps to DateTime.MinValue (new DateTime()), so
                     // screens should treat that value as unknown.
-                    opt.ResolveUsing<DateTime>((src) =>
+                    opt.MapFrom<DateTime>((src, dest) =>
                     {
                         var converted = DateTime.TryParse(src.DateApplied, out DateTime appliedDate);
                         return converted ? appliedDate : new DateTime();
                     });
                 });
             });
+        }
+
+        /// <summary>
+        /// A naming convention that never splits a member name.
+        /// </summary>
+        private class WholeNameConvention : INamingConvention
+        {
+            public Regex SplittingExpression { get; } = new Regex("(?!)");
+
+            public string SeparatorCharacter => "";
+
+            public string ReplaceValue(Match match) => match.Value;
         }
     }
 }

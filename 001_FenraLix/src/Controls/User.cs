@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using Microsoft.Identity.Client;
 using FenraLix.Extensions;
-using static FenraLix.Extensions.Preferences;
+using sp = PropertyChangeArgs;
 
 namespace FenraLix.Controls
 {

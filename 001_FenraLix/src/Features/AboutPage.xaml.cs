@@ -1,4 +1,3 @@
-using FenraLix.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

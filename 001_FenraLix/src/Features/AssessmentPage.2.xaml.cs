@@ -1,7 +1,5 @@
-using FenraLix.Constants;
 using FenraLix.Extensions;
 using FenraLix.Features.InitData;
-using FenraLix.Helpers;
 using FenraLix.Models;
 using FenraLix.Persistence;
 using FenraLix.SharedServices;
@@ -13,13 +11,8 @@ using Xamarin.Forms.Xaml;
 
 namespace FenraLix.Features
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AssessmentPage : ContentPage
     {
-        public AssessmentPage()
-        {
-            InitializeComponent();
-        }
     }
 
 

@@ -1,12 +1,9 @@
-using FenraLix.Constants;
-using FenraLix.CustomNavigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace FenraLix.Features
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Features/AssessmentIndividual/AssessmentPage.xaml")]
     public partial class AssessmentPage : ContentPage
     {
         public AssessmentPage()

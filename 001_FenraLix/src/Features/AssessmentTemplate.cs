@@ -1,6 +1,5 @@
 using Syncfusion.SfCalendar.XForms;
 using Syncfusion.XForms.Border;
-using FenraLix.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

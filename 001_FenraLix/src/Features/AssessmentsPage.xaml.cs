@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using FreshMvvm;
-using FenraLix.Helpers;
 
 namespace FenraLix.Features
 {

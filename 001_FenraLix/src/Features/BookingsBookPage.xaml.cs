@@ -1,4 +1,3 @@
-using FenraLix.Model.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

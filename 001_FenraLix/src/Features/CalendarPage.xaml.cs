@@ -7,9 +7,6 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using FenraLix.Converters;
 using Xamarin.Essentials;
-using FenraLix.Helpers;
-using FenraLix.Utils;
-using FenraLix.Services;
 using Syncfusion.XForms.Border;
 
 namespace FenraLix.Features {

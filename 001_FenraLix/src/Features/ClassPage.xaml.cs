@@ -1,9 +1,5 @@
 using FenraLix.AppResources;
-using FenraLix.Helpers;
 using FenraLix.Models;
-using FenraLix.Services;
-using FenraLix.Style.Theme;
-using FenraLix.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,15 +1,9 @@
 using FenraLix.AppResources;
 using FenraLix.Core.Exceptions;
 using FenraLix.Extensions;
-using FenraLix.MessageBus;
-using FenraLix.Model.Enum;
 using FenraLix.Models;
-using FenraLix.Service.ModelTranslation;
-using FenraLix.Service.Timetable;
 using FenraLix.SharedServices;
-using FenraLix.Utilities;
 using Xamarin.Forms;
-using PageModelMap = FenraLix.ViewModels.PageModelMap;
 
 namespace FenraLix.Features
 {

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenraLix.Features
 {
-    [XamlFilePath("Features/Courses/CoursePopupPage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CoursePopupPage : PopupPage
     {

@@ -1,6 +1,5 @@
 using System;
 using FreshMvvm;
-using FenraLix.Helpers;
 using FenraLix.SharedServices;
 using FenraLix.Persistence;
 using FenraLix.Features.InitData;

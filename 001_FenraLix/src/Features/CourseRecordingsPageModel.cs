@@ -10,7 +10,6 @@ using FenraLix.Features.InitData;
 using FenraLix.Model.Models;
 using FenraLix.Models;
 using FenraLix.Persistence;
-using FenraLix.Services;
 using FreshMvvm;
 using Xamarin.Forms;
 using FenraLix.SharedServices;

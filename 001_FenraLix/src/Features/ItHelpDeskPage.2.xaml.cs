@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenraLix.Features
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ItHelpDeskPage : ContentPage
     {
         /// <summary>

@@ -7,9 +7,5 @@ namespace FenraLix.Features
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ItHelpDeskPage : ContentPage
     {
-        /// <summary>
-        /// InitializeComponent builds the page from its compiled XAML layout; no code-behind logic.
-        /// </summary>
-        public ItHelpDeskPage() => InitializeComponent();
     }
 }

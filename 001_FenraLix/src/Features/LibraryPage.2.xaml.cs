@@ -10,7 +10,6 @@ namespace FenraLix.Features
     /// <summary>
     /// Library page.
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LibraryPage : ContentPage
     {
         /// <summary>
@@ -23,14 +22,6 @@ namespace FenraLix.Features
         private Label noReqMsgLabel;
         private SfListView loanListView;
         private Label noFeesMsgLabel;
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="T:FenraLix.Features.LibraryPage"/> class.
-        /// </summary>
-        public LibraryPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Raises the appearing event.
@@ -56,9 +47,9 @@ namespace FenraLix.Features
 
             Resources = new ResourceDictionary
             {
-                { "LoanItemTemplate", new DataTemplate(LoadLoanItemTemplate) },
-                { "RequestItemTemplate", new DataTemplate(LoadRequestItemTemplate) },
-                { "FeesItemTemplate", new DataTemplate(LoadFeesItemTemplate) }
+                { "LoanItemTemplate", CreateDueItemTemplate() },
+                { "RequestItemTemplate", LoadDataTemplate() },
+                { "FeesItemTemplate", new DataTemplate(new ChargeItemTemplate().LoadDataTemplate) }
             };
 
             Title = "Library";

@@ -2,28 +2,15 @@ using System.Net.Http;
 using Microsoft.AppCenter.Analytics;
 using RestSharp;
 using Syncfusion.XForms.Border;
-using FenraLix.Entities;
 using FenraLix.Extensions;
-using FenraLix.Features.Library.Popup;
-using FenraLix.Helpers;
-using FenraLix.Resources;
-using FenraLix.Utils;
-using FenraLix.Utils.Caches;
-using FenraLix.Utils.Interactions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace FenraLix.Features
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LibraryPage : ContentPage
     {
-    	public LibraryPage()
-        {
-        	Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(LibraryPage));
-        }
-
         private DataTemplate CreateDueItemTemplate()
         {
             // The factory runs once for each card the list creates, so every card gets its own

@@ -8,7 +8,6 @@ namespace FenraLix.Features
     /// <summary>
     /// Interaction logic for Library.xaml
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LibraryPage : ContentPage
     {
         /// <summary>

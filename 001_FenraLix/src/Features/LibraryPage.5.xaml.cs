@@ -6,11 +6,6 @@ namespace FenraLix.Features
 {
     public partial class LibraryPage : ContentPage
     {
-        public LibraryPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the card for one library charge: three caption/value rows inside a rounded
         /// SfBorder, wrapped in a CustomFrame.

@@ -15,11 +15,9 @@ using Plugin.Fingerprint.Abstractions;
 using Polly;
 using FenraLix.Controls;
 using FenraLix.Core;
-using FenraLix.Core.Config;
 using FenraLix.Core.Exceptions;
 using FenraLix.Core.Util;
 using FenraLix.Enums;
-using FenraLix.ExceptionHandlerServices.ExceptionsTypes;
 using FenraLix.Extensions;
 using FenraLix.Features.InitData;
 using FenraLix.Model.DTO;
@@ -35,6 +33,8 @@ namespace FenraLix.Features
 {
     public class LoginPageModel : FreshBasePageModel
     {
+        private static Settings Settings => Config.Settings;
+
         bool _btnEnabled = true;
         string _errorMessage;
         string _endpointapi;
@@ -94,7 +94,7 @@ namespace FenraLix.Features
 
         public bool ShowLoginButton => !string.IsNullOrEmpty(ErrorMessage);
 
-        private readonly string _graphApiEndpoint = "https://graph.microsoft.com/v1.0/me";
+        private readonly string _graphApiEndpoint = Settings.GraphApiEndpoint;
 
         #region AAD AUTH SCOPES
 

@@ -8,13 +8,8 @@ using System.Threading.Tasks;
 using FenraLix.Models;
 using AutoMapper;
 using System.Net;
-using FenraLix.Common;
-using FenraLix.Helpers;
-using FenraLix.Features.Messages;
 using Syncfusion.ListView.XForms;
 using FenraLix.SharedServices;
-using FenraLix.Services;
-using FenraLix.Features.CourseUpdate;
 using FenraLix.Persistence;
 using FenraLix.Model.Models;
 

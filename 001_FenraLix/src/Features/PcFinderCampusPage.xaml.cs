@@ -1,6 +1,4 @@
 using Syncfusion.ListView.XForms;
-using FenraLix.Services;
-using FenraLix.Features.PCFinder;
 using FenraLix.Extensions;
 
 using Xamarin.Forms;

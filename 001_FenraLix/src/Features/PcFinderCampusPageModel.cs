@@ -18,7 +18,6 @@ using FenraLix.Models;
 using FenraLix.Persistence;
 using FenraLix.Core;
 using FenraLix.Core.Exceptions;
-using FenraLix.Helpers;
 
 namespace FenraLix.Features
 {

@@ -217,7 +217,7 @@ namespace FenraLix.Features
                         // pull-to-refresh retry still skips the cache.
                         Action onTokenRefreshSucceeded = async () => { IsBusy = false; await GetCampuses(refresh); };
                         var handlingResponse = await _tokenExpiryHandlingService.HandleChallengeFromWebApi(ape.HttpHeaderList, this,
-                            onTokenRefreshSucceeded: onTokenRefreshSucceeded);
+                            retryAction: onTokenRefreshSucceeded);
                         // When the token service takes over, return without clearing IsBusy or
                         // showing an error; the retry callback resets IsBusy. If it reports false,
                         // fall through to the unavailable message.

@@ -21,13 +21,8 @@ namespace FenraLix.Features
 
     using PCFinderDataModel = Model.Models.PCFinderDataModel;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PcFinderPoolPage : ContentPage
     {
-        public PcFinderPoolPage()
-        {
-            this.InitializeComponent();
-        }
     }
 
     /// <summary>

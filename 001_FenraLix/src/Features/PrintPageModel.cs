@@ -8,7 +8,6 @@ using AutoMapper;
 using Syncfusion.SfChart.XForms;
 using FenraLix.Core.Exceptions;
 using FenraLix.Features.InitData;
-using FenraLix.Helpers;
 using FenraLix.Models;
 using FenraLix.Persistence;
 using FenraLix.SharedServices;

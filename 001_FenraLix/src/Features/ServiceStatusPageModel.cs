@@ -14,7 +14,6 @@ using FenraLix.Model.Models;
 using FenraLix.Models;
 using FenraLix.Persistence;
 using FenraLix.Extensions;
-using FenraLix.Resources;
 using FenraLix.SharedServices;
 using FenraLix.Features;
 using System.Windows.Input;

@@ -14,7 +14,6 @@ namespace FenraLix.Features
     using FenraLix.Enums;
     using FenraLix.Features.InitData;
     using FenraLix.Persistence;
-    using FenraLix.Realms.Entities;
     using FenraLix.SharedServices;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FenraLix.Helpers;
 using Xamarin.Forms;
 using Application = Xamarin.Forms.Application;
 

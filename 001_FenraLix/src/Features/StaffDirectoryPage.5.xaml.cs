@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenraLix.Features
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StaffDirectoryPage : ContentPage
     {
         /// <summary>

@@ -18,14 +18,8 @@ using Syncfusion.XForms.TextInputLayout;
 
 namespace FenraLix.Features
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StaffDirectoryPage : ContentPage
     {
-        public StaffDirectoryPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the group header cell bound to each group's Key, padded 10 above so groups are
         /// visually separated.

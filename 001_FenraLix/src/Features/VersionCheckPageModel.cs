@@ -1,11 +1,7 @@
 using System;
 using FreshMvvm;
-using FenraLix.Helpers;
-using FenraLix.Model.AppData.RequestModel;
-using FenraLix.Model.Common;
 using FenraLix.Model.Repository.Interface;
 using FenraLix.SharedServices;
-using FenraLix.SubFeature;
 using Xamarin.Forms;
 
 namespace FenraLix.Features

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using FenraLix.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using FenraLix.Enums;
 using FenraLix.Extensions;
-using FenraLix.Helpers;
 using Xamarin.Forms;
 
 namespace FenraLix.Models

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
-using FenraLix.Services;
+using CoursePropertyName = PropertyChangeArgs;
 
 namespace FenraLix.Models
 {

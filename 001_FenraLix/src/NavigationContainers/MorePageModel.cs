@@ -12,7 +12,6 @@ using FenraLix.Core.Exceptions;
 using FenraLix.Core.Util;
 using FenraLix.Enums;
 using FenraLix.Extensions;
-using FenraLix.ExternalPageModels;
 using FenraLix.Features.InitData;
 using FenraLix.Model.Models;
 using FenraLix.Models;

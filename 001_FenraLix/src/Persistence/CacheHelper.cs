@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FenraLix.Model;
 using FenraLix.Model.DTO;
 using FenraLix.Model.Models;
-using FenraLix.Model.Storage.Interface;
 using FenraLix.Model.Repository.Interface;
 using System.Collections.ObjectModel;
 using AutoMapper;

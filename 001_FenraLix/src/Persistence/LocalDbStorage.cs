@@ -4,13 +4,15 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Realms;
-using FenraLix.Core.Config;
+using FenraLix.Core;
 using FenraLix.SharedServices;
 
 namespace FenraLix.Persistence
 {
     public class LocalDbStorage : ILocalDbStorage
     {
+        private static Settings Settings => Config.Settings;
+
         public LocalDbStorage()
         {
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Plugin.LocalNotification;
 using FenraLix.Models;
-using FenraLix.Constants;
+using FenraLix.NavigationServices;
 using System.Threading.Tasks;
 using System.Linq;
 using FenraLix.Enums;

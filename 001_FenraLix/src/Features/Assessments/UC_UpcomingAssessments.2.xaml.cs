@@ -8,8 +8,11 @@ namespace FenraLix.Features.Assessments {
     
     public partial class UC_UpcomingAssessments : Xamarin.Forms.StackLayout {
         
-        private sealed partial class sd {
+        private sealed partial class ItemTemplateLoader {
             
+            internal object[] parentValues;
+            internal UC_UpcomingAssessments root;
+
             /// <summary>
             /// Builds one card for a single assessment. Every binding path is resolved against the
             /// item set as the card's BindingContext. The card is a frame holding a rounded border,
@@ -339,17 +342,17 @@ namespace FenraLix.Features.Assessments {
             
             /// <summary>
             /// Looks a key up in the enclosing elements first, then the application, so the nearest
-            /// definition wins. Only providers whose resources are already created are checked,
-            /// which avoids forcing an empty dictionary into existence. A key found nowhere throws
+            /// definition wins. The public Resources of each element and of the application are
+            /// read (the resources-provider interface is internal to Xamarin.Forms). A key found nowhere throws
             /// KeyNotFoundException instead of returning null, so a misspelt key fails the template
             /// build rather than crashing later in a cast.
             /// </summary>
             private object FindResource(string key) {
                 foreach (object parent in parentValues) {
-                    if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out object value))
+                    if (parent is VisualElement provider && provider.Resources.TryGetValue(key, out object value))
                         return value;
                 }
-                if (Application.Current is IResourcesProvider application && application.IsResourcesCreated && application.Resources.TryGetValue(key, out object applicationValue))
+                if (Application.Current is Application application && application.Resources.TryGetValue(key, out object applicationValue))
                     return applicationValue;
                 throw new KeyNotFoundException("StaticResource not found for key " + key);
             }

@@ -1,9 +1,6 @@
 using Syncfusion.ListView.XForms;
-using FenraLix.Common;
 using FenraLix.Converters;
-using FenraLix.Entities;
 using FenraLix.Extensions;
-using FenraLix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -30,6 +27,10 @@ namespace FenraLix.Features.Assessments
             {
                 StyleId = "AssessmentsPagex";
             }
+            // The card template finds this control by name (FindByName), so the name is registered.
+            Xamarin.Forms.Internals.INameScope nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("AssessmentsPagex", this);
 
             var resources = new ResourceDictionary();
             Resources = resources;
@@ -47,6 +48,7 @@ namespace FenraLix.Features.Assessments
 
             var itemTemplateLoader = new ItemTemplateLoader();
             itemTemplateLoader.root = this;
+            itemTemplateLoader.parentValues = new object[] { this };
             resources.Add("AssessmentItemTemplate", new DataTemplate(itemTemplateLoader.LoadDataTemplate));
 
             var errorLabel = new Label();

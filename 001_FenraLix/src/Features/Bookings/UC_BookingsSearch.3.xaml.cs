@@ -43,9 +43,9 @@ namespace FenraLix.Features.Bookings
                         Spacing = 2,
                         Children = {
                             new Label { Style = (Style)Application.Current.Resources["CarouselTitleBoldStyle"],
-                                        Text = "" }.Bind(Label.TextProperty, nameof(Model.StudySpaceBooking.Name)),
+                                        Text = "" }.Bind(Label.TextProperty, nameof(Models.RoomBookingRoomModel.Name)),
                             new Label { Style = (Style)Application.Current.Resources["CarouselContentStyle"],
-                                        Text = "" }.Bind(Label.TextProperty, nameof(Model.StudySpaceBooking.Capacity), stringFormat: "Capacity: {0}")
+                                        Text = "" }.Bind(Label.TextProperty, nameof(Models.RoomBookingRoomModel.Capacity), stringFormat: "Capacity: {0}")
                         }
                     }.Row(0).Column(0),
                     new StackLayout {
@@ -58,14 +58,14 @@ namespace FenraLix.Features.Bookings
                                             // if the bound IsRestricted value compares equal to
                                             // "False" or "True". If it matches neither, the strip
                                             // keeps no background colour.
-                                            Binding = new Binding(nameof(Model.StudySpaceBooking.IsRestricted)),
+                                            Binding = new Binding(nameof(Models.RoomBookingRoomModel.IsRestricted)),
                                             Value = (string)"False",
                                             Setters = {
                                                 new Setter { Property=StackLayout.BackgroundColorProperty,
                                                              Value = Application.Current.Resources["DarkBlueColor"] },
                                             }},
                                           new DataTrigger(typeof(StackLayout)) {
-                                            Binding = new Binding(nameof(Model.StudySpaceBooking.IsRestricted)),
+                                            Binding = new Binding(nameof(Models.RoomBookingRoomModel.IsRestricted)),
                                             Value = (string)"True",
                                             Setters = {
                                                 new Setter { Property=StackLayout.BackgroundColorProperty,
@@ -80,15 +80,15 @@ namespace FenraLix.Features.Bookings
                                              // glyph when it is.
                                              Style = (Style)Application.Current.Resources["CarouselTitleRegInvStyle"],
                                              VerticalTextAlignment = Xamarin.Forms.TextAlignment.Center
-                                         }.Bind(Label.TextProperty, nameof(Model.StudySpaceBooking.NextAvailable)),
-                                         new Label { Text = ">", FontSize = 16, FontFamily = (string)Application.Current.Resources["AltisMedium"], TextColor = (Color)Application.Current.Resources["WhiteColor"], HorizontalOptions = LayoutOptions.EndAndExpand, VerticalTextAlignment = Xamarin.Forms.TextAlignment.Center }.Bind(Label.IsVisibleProperty, nameof(Model.StudySpaceBooking.IsRestricted),BindingMode.Default, new InverseBoolenaConverter()),
+                                         }.Bind(Label.TextProperty, nameof(Models.RoomBookingRoomModel.NextAvailable)),
+                                         new Label { Text = ">", FontSize = 16, FontFamily = (string)Application.Current.Resources["AltisMedium"], TextColor = (Color)Application.Current.Resources["WhiteColor"], HorizontalOptions = LayoutOptions.EndAndExpand, VerticalTextAlignment = Xamarin.Forms.TextAlignment.Center }.Bind(Label.IsVisibleProperty, nameof(Models.RoomBookingRoomModel.IsRestricted),BindingMode.Default, new InverseBoolenaConverter()),
                                             new Label {
                                                  HorizontalOptions = LayoutOptions.EndAndExpand,
                                                  Text = "\uf08e",
                                                  FontFamily = (string)Application.Current.Resources["FontAwesomeLight"],
                                                  TextColor = (Color)Application.Current.Resources["WhiteColor"],
                                                  VerticalTextAlignment = Xamarin.Forms.TextAlignment.Center,
-                                             }.Bind(Label.IsVisibleProperty, nameof(Model.StudySpaceBooking.IsRestricted))
+                                             }.Bind(Label.IsVisibleProperty, nameof(Models.RoomBookingRoomModel.IsRestricted))
                                      }
                     }.Row(1).Column(0),
                 }
@@ -96,7 +96,7 @@ namespace FenraLix.Features.Bookings
 
             // Added after the layout is built so it shares row 0, column 0 with the name stack and
             // draws over it at the right end. It appears only for restricted rooms.
-            _.Children.Add(new Label { Padding = new Thickness(10), HorizontalOptions = LayoutOptions.End, Text = "\uf30d", FontFamily = (string)Application.Current.Resources["FontAwesomeLight"], TextColor = (Color)Application.Current.Resources["RedColor"] }.Bind(Label.IsVisibleProperty, nameof(Model.StudySpaceBooking.IsRestricted)),0,0);
+            _.Children.Add(new Label { Padding = new Thickness(10), HorizontalOptions = LayoutOptions.End, Text = "\uf30d", FontFamily = (string)Application.Current.Resources["FontAwesomeLight"], TextColor = (Color)Application.Current.Resources["RedColor"] }.Bind(Label.IsVisibleProperty, nameof(Models.RoomBookingRoomModel.IsRestricted)),0,0);
 
 
             // The frame and the border both use radius 10 so the rounded clip matches the outer

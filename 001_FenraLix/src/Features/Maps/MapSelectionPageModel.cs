@@ -7,14 +7,12 @@ using System.Net;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using FenraLix.Core.Exceptions;
-using FenraLix.DependencyServices;
 using FenraLix.Extensions;
 using FenraLix.Features.InitData;
 using FenraLix.Model.Models;
 using FenraLix.Models;
 using FenraLix.Persistence;
 using FenraLix.SharedServices;
-using FenraLix.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

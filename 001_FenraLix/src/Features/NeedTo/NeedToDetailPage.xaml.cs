@@ -1,9 +1,4 @@
 using FenraLix.Core;
-using FenraLix.DataStores;
-using FenraLix.Helpers;
-using FenraLix.Model.ApiModels;
-using FenraLix.Services;
-using FenraLix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,20 +1,12 @@
 using Syncfusion.SfChart.XForms;
 using FenraLix.Converters;
-using FenraLix.Features._4_Allowance;
-using FenraLix.Services;
-using FenraLix.Features._4_Allowance.Custom_Control;
 using Xamarin.Forms;
 
 namespace FenraLix.Features.PrintQuota
 {
     public partial class UC_PrintSummary : StackLayout
     {
-        public UC_PrintSummary()
-        {
-            InitializeComponent();
-        }
-
-        private void InitializeComponent()
+        private void BuildSummary()
         {
             var colors = new ChartColorCollection
             {
@@ -22,8 +14,8 @@ namespace FenraLix.Features.PrintQuota
                 Color.FromRgb(226, 232, 242)
             };
 
-            var usageItemTemplate = new DataTemplate(LoadUsageItemTemplate);
-            var allowanceItemTemplate = new DataTemplate(LoadAllowanceItemTemplate);
+            var usageItemTemplate = (DataTemplate)Resources["UsageItemTemplate"];
+            var allowanceItemTemplate = new DataTemplate(new AllowanceRowTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
             Resources = new ResourceDictionary
             {

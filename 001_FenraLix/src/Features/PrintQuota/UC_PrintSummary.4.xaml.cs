@@ -7,6 +7,8 @@ namespace FenraLix.Features.PrintQuota
     {
         private sealed partial class AllowanceRowTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 // Casting the result to Color throws if a key is missing, because FindResource
@@ -50,7 +52,7 @@ namespace FenraLix.Features.PrintQuota
 
                 var descriptionLabel = new Label { Style = (Style)FindResource("List3FontStyle") };
                 Grid.SetColumn(descriptionLabel, 2);
-                descriptionLabel.SetBinding(Label.TextProperty, new Binding("AllowanceDescStr"));
+                descriptionLabel.SetBinding(Label.TextProperty, new Binding("AllowanceDesc"));
                 grid.Children.Add(descriptionLabel);
 
                 // The border wraps the whole grid, so the outline surrounds the margin as well as

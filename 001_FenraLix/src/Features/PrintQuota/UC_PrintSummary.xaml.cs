@@ -3,16 +3,17 @@ using Xamarin.Forms.Xaml;
 namespace FenraLix.Features.PrintQuota
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Features/PrintQuota/UC_PrintSummary.xaml")]
     public partial class UC_PrintSummary : Xamarin.Forms.StackLayout
     {
         /// <summary>
-        /// Content comes from the compiled XAML, so there is nothing to set up in code.
+        /// The usage row template comes from the compiled XAML; BuildSummary builds the rest in code.
         /// </summary>
         public UC_PrintSummary()
         {
             // Must run first, since named elements from the markup are null until it does.
             this.InitializeComponent();
+            // The rest of the view (quota, chart, usage and allowance lists) is built in code.
+            BuildSummary();
         }
     }
 }

@@ -1,0 +1,51 @@
+// Stand-in for UrbanAirship (not served here): the members FenraLix calls. See README.md.
+using System;
+using System.IO;
+
+namespace UrbanAirship.NETStandard
+{
+    public class Airship
+    {
+        private static readonly object Gate = new object();
+
+        public static Airship Instance { get; } = new Airship();
+
+        /// <summary>
+        /// The push channel of this device: a GUID made on first use and kept in the device folder
+        /// (FENRALIX_DEVICE_DIR, default a folder under the temp dir), so it stays across starts.
+        /// </summary>
+        public string ChannelId
+        {
+            get
+            {
+                lock (Gate)
+                {
+                    var file = Path.Combine(DeviceFolder(), "airship-channel.txt");
+                    if (File.Exists(file))
+                    {
+                        var stored = File.ReadAllText(file).Trim();
+                        if (Guid.TryParse(stored, out _))
+                        {
+                            return stored;
+                        }
+                    }
+
+                    var channel = Guid.NewGuid().ToString();
+                    File.WriteAllText(file, channel);
+                    return channel;
+                }
+            }
+        }
+
+        private static string DeviceFolder()
+        {
+            var dir = Environment.GetEnvironmentVariable("FENRALIX_DEVICE_DIR");
+            if (string.IsNullOrEmpty(dir))
+            {
+                dir = Path.Combine(Path.GetTempPath(), "fenralix-device");
+            }
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+}
