@@ -37,6 +37,35 @@ namespace FenraLix.Tests.Support
         }
 
         /// <summary>
+        /// Starts the app and signs the user in, answering "Yes" to being remembered and, for the
+        /// cohort U student smith01a, the on-campus question; returns once Home is in front.
+        /// </summary>
+        public static async Task<AppSession> SignedIn(string user, bool onCampus = true)
+        {
+            var session = await Start(user, "Yes");
+            if (user == "smith01a")
+                session.Console.Answer(onCampus ? "Yes" : "No");
+            await session.FrontPageOf<Features.HomePage>();
+            return session;
+        }
+
+        /// <summary>
+        /// The page model of the page in front, once it is a TPageModel.
+        /// </summary>
+        public Task<TPageModel> Front<TPageModel>() where TPageModel : class =>
+            Eventually(() => FrontPage?.BindingContext as TPageModel);
+
+        /// <summary>
+        /// Taps the main tab whose root page model is a TPageModel, and returns that page model.
+        /// </summary>
+        public Task<TPageModel> SelectTab<TPageModel>() where TPageModel : class
+        {
+            var tabs = (TabbedPage)App.MainPage;
+            tabs.CurrentPage = tabs.Children.First(tab => ((NavigationPage)tab).RootPage.BindingContext is TPageModel);
+            return Front<TPageModel>();
+        }
+
+        /// <summary>
         /// Starts the app again on the same device, as the next start of the program.
         /// </summary>
         public void Restart(params string[] answers)
