@@ -92,7 +92,7 @@ namespace FenraLix.Stubs.FormsPlatform
 
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            return new FolderStorage(Path.Combine(DeviceFolder.Path, "isolated-storage"));
+            return new FolderStorage(Path.Combine(Xamarin.Essentials.DeviceFolder.Path, "isolated-storage"));
         }
 
         public void OpenUriAction(Uri uri)

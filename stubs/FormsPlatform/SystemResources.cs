@@ -37,7 +37,7 @@ namespace FenraLix.Stubs.FormsPlatform
     {
         static readonly object s_gate = new object();
 
-        static string FilePath => Path.Combine(DeviceFolder.Path, "PropertyStore.forms");
+        static string FilePath => Path.Combine(Xamarin.Essentials.DeviceFolder.Path, "PropertyStore.forms");
 
         public Task<IDictionary<string, object>> DeserializePropertiesAsync()
         {

@@ -13,20 +13,9 @@ namespace Realms
         public RealmConfiguration(string optionalPath = null)
         {
             var path = string.IsNullOrEmpty(optionalPath) ? "default.realm" : optionalPath;
-            DatabasePath = Path.GetFullPath(Path.IsPathRooted(path) ? path : Path.Combine(DeviceFolder(), path));
+            DatabasePath = Path.GetFullPath(Path.IsPathRooted(path) ? path : Path.Combine(Xamarin.Essentials.DeviceFolder.Path, path));
         }
 
         public string DatabasePath { get; }
-
-        private static string DeviceFolder()
-        {
-            var dir = Environment.GetEnvironmentVariable("FENRALIX_DEVICE_DIR");
-            if (string.IsNullOrEmpty(dir))
-            {
-                dir = Path.Combine(Path.GetTempPath(), "fenralix-device");
-            }
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
     }
 }

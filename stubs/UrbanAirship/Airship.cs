@@ -20,7 +20,7 @@ namespace UrbanAirship.NETStandard
             {
                 lock (Gate)
                 {
-                    var file = Path.Combine(DeviceFolder(), "airship-channel.txt");
+                    var file = Path.Combine(Xamarin.Essentials.DeviceFolder.Path, "airship-channel.txt");
                     if (File.Exists(file))
                     {
                         var stored = File.ReadAllText(file).Trim();
@@ -35,17 +35,6 @@ namespace UrbanAirship.NETStandard
                     return channel;
                 }
             }
-        }
-
-        private static string DeviceFolder()
-        {
-            var dir = Environment.GetEnvironmentVariable("FENRALIX_DEVICE_DIR");
-            if (string.IsNullOrEmpty(dir))
-            {
-                dir = Path.Combine(Path.GetTempPath(), "fenralix-device");
-            }
-            Directory.CreateDirectory(dir);
-            return dir;
         }
     }
 }
