@@ -17,7 +17,7 @@ namespace FenraLix.Stubs.FormsPlatform
     {
         static readonly HttpClient s_http = new HttpClient();
 
-        public bool IsInvokeRequired => false;
+        public bool IsInvokeRequired => !MainLoop.IsMainThread;
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
@@ -25,7 +25,7 @@ namespace FenraLix.Stubs.FormsPlatform
 
         public void BeginInvokeOnMainThread(Action action)
         {
-            action();
+            MainLoop.Post(action);
         }
 
         public Ticker CreateTicker()
@@ -104,7 +104,7 @@ namespace FenraLix.Stubs.FormsPlatform
         {
             // A one-shot timer re-armed after each call, so calls never overlap; stops when the callback says false.
             Timer timer = null;
-            timer = new Timer(_ =>
+            timer = new Timer(_ => MainLoop.Post(() =>
             {
                 bool again;
                 try
@@ -124,7 +124,7 @@ namespace FenraLix.Stubs.FormsPlatform
                 {
                     timer.Dispose();
                 }
-            }, null, Timeout.Infinite, Timeout.Infinite);
+            }), null, Timeout.Infinite, Timeout.Infinite);
             timer.Change(interval, Timeout.InfiniteTimeSpan);
         }
 
@@ -151,7 +151,7 @@ namespace FenraLix.Stubs.FormsPlatform
             {
                 if (_timer == null)
                 {
-                    _timer = new Timer(_ => Tick(), null, 16, 16);
+                    _timer = new Timer(_ => MainLoop.Post(Tick), null, 16, 16);
                 }
             }
         }

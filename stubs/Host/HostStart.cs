@@ -40,6 +40,7 @@ namespace FenraLix.Stubs.Host
     {
         /// <summary>
         /// Forms.Init, the settings, the platform's services, then the app: created, shown and started.
+        /// Runs on the main thread (MainLoop), as the Android host does.
         /// </summary>
         public static App Start(string apiBase)
         {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Threading;
+using FenraLix.Stubs.FormsPlatform;
 
 namespace FenraLix.Stubs.Host
 {
@@ -13,7 +14,8 @@ namespace FenraLix.Stubs.Host
             var input = new QueuedInput(Console.In);
             Console.SetIn(input);
 
-            HostStart.Start(Environment.GetEnvironmentVariable("FENRALIX_API") ?? "http://127.0.0.1:5080");
+            var api = Environment.GetEnvironmentVariable("FENRALIX_API") ?? "http://127.0.0.1:5080";
+            MainLoop.InvokeAsync(() => HostStart.Start(api)).Wait();
 
             input.Pump();
             // The input has ended: give the app time to take the last answers and finish what they started.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using FenraLix.Configuration;
 using FenraLix.Features;
 using FenraLix.Features.InitData;
@@ -16,7 +17,7 @@ namespace FenraLix.Tests
     public class PagesTests
     {
         [Fact]
-        public void EveryPageModelResolvesToItsPageWithItsResources()
+        public Task EveryPageModelResolvesToItsPageWithItsResources() => MainLoop.InvokeAsync(() =>
         {
             TestDevice.Reset();
             ScriptedConsole.Install();
@@ -46,6 +47,6 @@ namespace FenraLix.Tests
                 Assert.IsType(pageModelType, page.BindingContext);
             }
             Assert.True(pageModels.Count > 40);
-        }
+        });
     }
 }

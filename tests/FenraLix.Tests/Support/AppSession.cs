@@ -28,7 +28,13 @@ namespace FenraLix.Tests.Support
 
         public Page FrontPage => ConsolePlatform.CurrentPage(App);
 
-        public static async Task<AppSession> Start(params string[] answers)
+        /// <summary>
+        /// Starts the API stand-in and the app; the test goes on on the app's main thread, where the
+        /// user's taps run.
+        /// </summary>
+        public static OnMainThread<AppSession> Start(params string[] answers) => new OnMainThread<AppSession>(StartApp(answers));
+
+        private static async Task<AppSession> StartApp(string[] answers)
         {
             TestDevice.Reset();
             var session = new AppSession(await ApiServer.StartAsync(), ScriptedConsole.Install(answers));
@@ -40,11 +46,12 @@ namespace FenraLix.Tests.Support
         /// Starts the app and signs the user in, answering "Yes" to being remembered and, for the
         /// cohort U student smith01a, the on-campus question; returns once Home is in front.
         /// </summary>
-        public static async Task<AppSession> SignedIn(string user, bool onCampus = true)
+        public static OnMainThread<AppSession> SignedIn(string user, bool onCampus = true) =>
+            new OnMainThread<AppSession>(SignIn(user, onCampus));
+
+        private static async Task<AppSession> SignIn(string user, bool onCampus)
         {
-            var session = await Start(user, "Yes");
-            if (user == "smith01a")
-                session.Console.Answer(onCampus ? "Yes" : "No");
+            var session = await StartApp(user == "smith01a" ? new[] { user, "Yes", onCampus ? "Yes" : "No" } : new[] { user, "Yes" });
             await session.FrontPageOf<Features.HomePage>();
             return session;
         }
@@ -58,11 +65,14 @@ namespace FenraLix.Tests.Support
         /// <summary>
         /// Taps the main tab whose root page model is a TPageModel, and returns that page model.
         /// </summary>
-        public Task<TPageModel> SelectTab<TPageModel>() where TPageModel : class
+        public async Task<TPageModel> SelectTab<TPageModel>() where TPageModel : class
         {
-            var tabs = (TabbedPage)App.MainPage;
-            tabs.CurrentPage = tabs.Children.First(tab => ((NavigationPage)tab).RootPage.BindingContext is TPageModel);
-            return Front<TPageModel>();
+            await OnMain(() =>
+            {
+                var tabs = (TabbedPage)App.MainPage;
+                tabs.CurrentPage = tabs.Children.First(tab => ((NavigationPage)tab).RootPage.BindingContext is TPageModel);
+            });
+            return await Front<TPageModel>();
         }
 
         /// <summary>
@@ -73,18 +83,23 @@ namespace FenraLix.Tests.Support
             Console.Answer(answers);
             // A new process starts without the mapping configuration of the last one.
             AutoMapper.Mapper.Reset();
-            App = HostStart.Start(Api.BaseAddress);
+            App = MainLoop.IsMainThread ? HostStart.Start(Api.BaseAddress) : MainLoop.InvokeAsync(() => HostStart.Start(Api.BaseAddress)).Result;
         }
 
         /// <summary>
-        /// Waits until the probe gives a value other than default, and returns it.
+        /// Runs the action on the app's main thread, as a tap does, and waits for it.
+        /// </summary>
+        public static Task OnMain(Action action) => MainLoop.InvokeAsync(action);
+
+        /// <summary>
+        /// Waits until the probe, run on the main thread, gives a value other than default, and returns it.
         /// </summary>
         public static async Task<T> Eventually<T>(Func<T> probe, int seconds = 20)
         {
             var until = DateTime.UtcNow.AddSeconds(seconds);
             while (true)
             {
-                var value = probe();
+                var value = await MainLoop.InvokeAsync(probe);
                 if (!Equals(value, default(T)))
                     return value;
                 if (DateTime.UtcNow > until)
@@ -98,6 +113,37 @@ namespace FenraLix.Tests.Support
         public async ValueTask DisposeAsync()
         {
             await Api.DisposeAsync();
+        }
+    }
+
+    /// <summary>
+    /// Awaits a task and goes on on the app's main thread, whatever the awaiting code's own context.
+    /// </summary>
+    public readonly struct OnMainThread<T>
+    {
+        private readonly Task<T> _task;
+
+        public OnMainThread(Task<T> task)
+        {
+            _task = task;
+        }
+
+        public Awaiter GetAwaiter() => new Awaiter(_task);
+
+        public readonly struct Awaiter : System.Runtime.CompilerServices.INotifyCompletion
+        {
+            private readonly Task<T> _task;
+
+            public Awaiter(Task<T> task)
+            {
+                _task = task;
+            }
+
+            public bool IsCompleted => false;
+
+            public void OnCompleted(Action continuation) => _task.ContinueWith(_ => MainLoop.Post(continuation));
+
+            public T GetResult() => _task.GetAwaiter().GetResult();
         }
     }
 }
