@@ -68,6 +68,14 @@ namespace FenraLix.Droid.CustomRenderers
             });
         }
 
+        protected override void OnElementChanged(ElementChangedEventArgs<TabbedPage> e)
+        {
+            base.OnElementChanged(e);
+            // The bottom placement lays out a RelativeLayout of the pages and then the bar.
+            _bottomMenuView = (GetChildAt(0) as Android.Widget.RelativeLayout)?.GetChildAt(1) as BottomNavigationView;
+            _bottomMenuView.NavigationItemReselected += BottomNavigationView_NavigationItemReselected;
+        }
+
         /// <summary>
         /// Pop to root stack on tab item click - when navigation stack reached new page.
         /// </summary>

@@ -96,6 +96,7 @@ namespace FenraLix.Stubs.Api
         public bool HasOutline { get; set; }
         public bool HasEReadings { get; set; }
         public bool HasMce { get; set; }
+        public bool HasMoodle { get; set; } = true;
     }
 
     public class ClassData
@@ -495,6 +496,9 @@ namespace FenraLix.Stubs.Api
 
         /// <summary>Need-to ticks keyed "userId|kind|itemId".</summary>
         public Dictionary<string, NeedToTick> NeedToTicks { get; } = new Dictionary<string, NeedToTick>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Tokens issued (iat) before this moment are refused with 401, as after a revocation; a test may set it.</summary>
+        public DateTimeOffset? TokensValidAfter { get; set; }
 
         /// <summary>Biometric state ("on"/"off") by user name.</summary>
         public Dictionary<string, string> Biometrics { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);

@@ -281,11 +281,10 @@ namespace FenraLix.Stubs.Api
                 J(d.Locations.Where(l => ApiData.Eq(l.Type, "campus")).Select(l => LocationJson(w.Http, l)))));
             api.MapGet("/location/{campus}/{building}", (HttpContext c, string campus, string building) => H(c, st, (w, b) =>
             {
-                var camp = d.Locations.FirstOrDefault(l => ApiData.Eq(l.Type, "campus") && (ApiData.Eq(l.Code, campus) || ApiData.Eq(l.Name, campus)))
-                    ?? throw new Refusal(404, $"Unknown campus {campus}");
-                var place = d.Locations.FirstOrDefault(l => ApiData.Eq(l.Type, "building") && ApiData.Eq(l.CampusCode, camp.Code) && ApiData.Eq(l.Code, building))
-                    ?? throw new Refusal(404, $"Unknown building {building} at {camp.Name}");
-                return J(LocationJson(w.Http, place));
+                // A place the API does not know is answered with no content; the app shows "no location available".
+                var camp = d.Locations.FirstOrDefault(l => ApiData.Eq(l.Type, "campus") && (ApiData.Eq(l.Code, campus) || ApiData.Eq(l.Name, campus)));
+                var place = d.Locations.FirstOrDefault(l => ApiData.Eq(l.Type, "building") && ApiData.Eq(l.CampusCode, camp?.Code) && ApiData.Eq(l.Code, building));
+                return place == null ? Results.NoContent() : J(LocationJson(w.Http, place));
             }));
 
             // 26-29 need-to
@@ -394,7 +393,7 @@ namespace FenraLix.Stubs.Api
             api.MapGet("/pcfinder/pool/{poolId}", (HttpContext c, string poolId) => H(c, st, (w, b) =>
             {
                 var pool = d.PcFinder.Pools.FirstOrDefault(p => ApiData.Eq(p.Name, poolId)) ?? throw new Refusal(404, $"Unknown pool {poolId}");
-                return J(new { pool = new[] { PoolJson(pool) }, poolinfo = pool.Info });
+                return J(new { pool = new[] { PoolJson(pool) }, poolinfo = pool.Info.ValueKind == JsonValueKind.Undefined ? (object)null : pool.Info });
             }));
 
             // 33-35 print
@@ -609,8 +608,21 @@ namespace FenraLix.Stubs.Api
                 return null;
             }
 
+            if (st.TokensValidAfter.HasValue && payload.TryGetProperty("iat", out var iat) && iat.TryGetDouble(out var issued)
+                && issued < st.TokensValidAfter.Value.ToUnixTimeMilliseconds() / 1000.0)
+            {
+                fail = Unauthorized(c, "invalid_token", "The token was revoked.");
+                return null;
+            }
+
             var upn = Str(payload, "upn") ?? Str(payload, "preferred_username") ?? Str(payload, "unique_name");
             var caller = st.Data.FindUser(upn);
+            if (caller == null && !string.IsNullOrEmpty(upn) && c.Request.Path.StartsWithSegments("/v1.0/me"))
+            {
+                // Graph knows every account that the sign-in service signs in; only the university's API may not.
+                caller = new UserData { Username = upn, Upn = upn, DisplayName = Str(payload, "name") };
+            }
+
             if (caller == null)
             {
                 fail = Unauthorized(c, "invalid_token", "The user is not known to this service.");
@@ -707,7 +719,7 @@ namespace FenraLix.Stubs.Api
             {
                 e.CourseId, e.TermCode, e.OfferTypeCode, e.CourseName, StudyPeriod = x.Term.Name, CourseYear = x.Start.Year.ToString(Inv),
                 e.SubjectArea, e.CatalogNumber, CareerTermStartDate = x.Start,
-                MoodleCourseUrl = $"https://learn.uni.example/course/view.php?idnumber={e.CourseId}-{e.TermCode}",
+                MoodleCourseUrl = e.HasMoodle ? $"https://learn.uni.example/course/view.php?idnumber={e.CourseId}-{e.TermCode}" : null,
                 CourseGrade = e.Grade, e.ProgramCode, e.ProgramName,
                 CourseOutlineUrl = e.HasOutline ? $"https://www.uni.example/course-outlines/{e.SubjectArea}{e.CatalogNumber}-{e.TermCode}" : null,
                 EReadingsUrl = e.HasEReadings ? $"https://library.uni.example/ereadings/{e.SubjectArea}{e.CatalogNumber}" : null,

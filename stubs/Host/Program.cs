@@ -15,7 +15,8 @@ namespace FenraLix.Stubs.Host
             Console.SetIn(input);
 
             var api = Environment.GetEnvironmentVariable("FENRALIX_API") ?? "http://127.0.0.1:5080";
-            MainLoop.InvokeAsync(() => HostStart.Start(api)).Wait();
+            // Not waited for: the start may already ask a question (the fingerprint), which the input below answers.
+            MainLoop.Post(() => HostStart.Start(api));
 
             input.Pump();
             // The input has ended: give the app time to take the last answers and finish what they started.

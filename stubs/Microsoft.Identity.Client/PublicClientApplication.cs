@@ -1,10 +1,11 @@
 // Stand-in for Microsoft.Identity.Client (MSAL) and the sign-in service behind it. Interactive sign-in asks
 // for the user name on the console, as the sign-in page would; an empty answer or the end of input is a
-// cancel. It issues an unsigned JWT access token (upn, name, exp) and keeps the signed-in accounts in the
+// cancel. It issues an unsigned JWT access token (upn, name, iat, exp) and keeps the signed-in accounts in the
 // device folder, so silent sign-in works on the next start. FENRALIX_TOKEN_LIFETIME (seconds, default 3600)
 // sets how long a token lives.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -130,7 +131,7 @@ namespace Microsoft.Identity.Client
             var lifetime = int.TryParse(Environment.GetEnvironmentVariable("FENRALIX_TOKEN_LIFETIME"), out var seconds) ? seconds : 3600;
             var expiresOn = DateTimeOffset.UtcNow.AddSeconds(lifetime);
             var header = Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}");
-            var payload = Base64Url($"{{\"upn\":\"{userName}\",\"name\":\"{userName}\",\"tid\":\"{TenantId}\",\"exp\":{expiresOn.ToUnixTimeSeconds()}}}");
+            var payload = Base64Url($"{{\"upn\":\"{userName}\",\"name\":\"{userName}\",\"tid\":\"{TenantId}\",\"iat\":{(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000m).ToString(CultureInfo.InvariantCulture)},\"exp\":{expiresOn.ToUnixTimeSeconds()}}}");
             var result = new AuthenticationResult($"{header}.{payload}.", ToAccount(userName), expiresOn);
             Tokens[userName] = result;
             return result;

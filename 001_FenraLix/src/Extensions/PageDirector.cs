@@ -142,8 +142,6 @@ namespace FenraLix.Extensions
             // needs the account name.
             var graphUserName = await SecureStorage.GetAsync("graph_account_name");
             
-            await AppData.RemoveAllAccountsAsync();
-
             App.GlobalInitData.SMA_API_Authresult = null;
             App.GlobalInitData.Graph_API_Authresult = null;
             App.GlobalInitData.EmulateStudentId = null;
@@ -192,6 +190,10 @@ namespace FenraLix.Extensions
                     AppCenterLogging.TrackError(e);
                 }
             }
+
+            // The accounts go last: the "off" call above is sent with the signed-in user's token.
+            await AppData.RemoveAllAccountsAsync();
+
             var loginPage = FreshPageModelResolver.ResolvePageModel<LogoutPageModel>(new LogoutPageInitData {LabelMessage = labelMessage, IsBioMetricsFailure = isBioMetricsFailure});
             var innerPage2 = new FreshNavigationContainer(loginPage, NavigationStacks.LogoutNavigationStack) { BarBackgroundColor = Color.FromHex("#0052A0"), BarTextColor = Color.White };
 

@@ -176,6 +176,9 @@ namespace FenraLix.Features
 			// today is enough.
 			if (CurrentDateSelected.Month != MinDate.Month)
 			{
+				// MoveToDate still holds MinDate from Init, so it first follows the month on show;
+				// setting MinDate then is a change the calendar moves on.
+				MoveToDate = CurrentDateSelected;
 				CurrentDateSelected = MinDate;
 				MoveToDate = MinDate;
 				SelectedDate = MinDate;

@@ -646,13 +646,15 @@ namespace FenraLix.Features
 
                         var tasks = new List<Task>();
 
-                        // The registration task is kept so its boolean result can be read after
-                        // WhenAll; a false result is logged but does not stop the sign-in.
+                        // The registration task is kept so its boolean result can be read later;
+                        // a false result is logged but does not stop the sign-in. It is awaited
+                        // before the device info call, as both go through the repository's one
+                        // client, which holds a single request at a time.
                         var registrationTask = _userRepository.RegisterUser(_airshipServices.ChannelIdentifer,
                             userType.Username.ToLower(),
                             Device.RuntimePlatform.ToLower());
 
-                        tasks.Add(registrationTask);
+                        await registrationTask;
 
                         var cid = userType.Username.ToLower();
                         var day = AppInfo.VersionString;

@@ -266,8 +266,8 @@ namespace FenraLix.Features
             // from.
             if (IsBusy) return;
 
-            // The command parameter must be a CourseModel; any other type throws here.
-            CourseModel tappedItem = (CourseModel)obj;
+            // The item's tap gesture passes the CourseModel, the list's TapCommand its ItemTappedEventArgs.
+            CourseModel tappedItem = obj as CourseModel ?? (CourseModel)((Syncfusion.ListView.XForms.ItemTappedEventArgs)obj).ItemData;
 
             // The tapped course is passed on as the init data of the next page.
             this.CoreMethods.PushPageModel<NeedToPageModel>(tappedItem, false, true);

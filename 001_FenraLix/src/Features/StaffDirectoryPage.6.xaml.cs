@@ -148,6 +148,8 @@ namespace FenraLix.Features
             }
         }
 
+        public Command RefreshCommand => SearchCommand;
+
         public Command SearchCommand
         {
             get
