@@ -59,8 +59,9 @@ namespace FenraLix.Tests
             var shown = Shown(session.FrontPage);
             Assert.Contains("Problem Solving and Programming", shown);
             Assert.Contains("Database Design Concepts", shown);
-            Assert.Equal("NEXT ASSESSMENT", home.Assessments[0].NextAssessment);
-            Assert.Contains("Practical Quiz 3", FirstCard(session.FrontPage, home.Assessments));
+            var firstAssessment = FirstCard(session.FrontPage, home.Assessments);
+            Assert.Contains("NEXT ASSESSMENT", firstAssessment);
+            Assert.Contains("Practical Quiz 3", firstAssessment);
             Assert.Equal(new[] { "COMP", "MATH" }, home.NeedToSeriesData.Select(x => x.SubjectArea));
             Assert.False(home.DisplayClassCarousel);
             Assert.DoesNotContain("No Upcoming Classes Found", shown);
@@ -76,8 +77,9 @@ namespace FenraLix.Tests
             var home = await LoadedHome(session);
             await AppSession.Eventually(() => home.ClassesAvailable);
 
-            Assert.Equal("NEXT CLASS", home.Classes[0].NextClass);
-            Assert.Contains("B2-01 City (Lecture)", FirstCard(session.FrontPage, home.Classes));
+            var firstClass = FirstCard(session.FrontPage, home.Classes);
+            Assert.Contains("NEXT CLASS", firstClass);
+            Assert.Contains("B2-01 City (Lecture)", firstClass);
             Assert.False(home.DisplayNeedTo);
             Assert.Empty(home.NeedToSeriesData);
 

@@ -143,7 +143,27 @@ namespace Syncfusion.SfCarousel.XForms
             RebuildViews();
         }
 
+        private bool rebuildPending;
+
+        /// <summary>
+        /// As on a device, the item views are made when the carousel is next laid out, after the work
+        /// that is running on the main thread.
+        /// </summary>
         private void RebuildViews()
+        {
+            if (rebuildPending)
+            {
+                return;
+            }
+            rebuildPending = true;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                rebuildPending = false;
+                BuildViews();
+            });
+        }
+
+        private void BuildViews()
         {
             row.Children.Clear();
             if (ItemsSource == null)

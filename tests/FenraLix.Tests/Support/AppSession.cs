@@ -110,9 +110,14 @@ namespace FenraLix.Tests.Support
 
         public Task<TPage> FrontPageOf<TPage>() where TPage : Page => Eventually(() => FrontPage as TPage);
 
+        /// <summary>
+        /// Stops the API stand-in and lets the app's calls that are still running fail against it,
+        /// before the next test's device is set up.
+        /// </summary>
         public async ValueTask DisposeAsync()
         {
             await Api.DisposeAsync();
+            await Task.Delay(300);
         }
     }
 
