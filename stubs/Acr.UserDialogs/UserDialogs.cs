@@ -1,20 +1,19 @@
 // Stand-in for Acr.UserDialogs (not served here): the members FenraLix calls. See README.md.
 using System;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace Acr.UserDialogs
 {
     public interface IUserDialogs
     {
-        Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null);
+        Task AlertAsync(string message, string title = null, string okText = null);
 
-        Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
+        Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null);
     }
 
     public static class UserDialogs
     {
-        public static IUserDialogs Instance { get; set; } = new ConsoleUserDialogs();
+        public static IUserDialogs Instance { get; } = new ConsoleUserDialogs();
     }
 
     /// <summary>
@@ -26,7 +25,7 @@ namespace Acr.UserDialogs
         private const string DefaultOk = "Ok";
         private const string DefaultCancel = "Cancel";
 
-        public Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null)
+        public Task AlertAsync(string message, string title = null, string okText = null)
         {
             WriteHeader("Alert", title, message);
             Console.Out.WriteLine($"[{okText ?? DefaultOk}] (press Enter)");
@@ -39,7 +38,7 @@ namespace Acr.UserDialogs
         /// True when the answer is the OK text (any case), "y" or "yes"; anything else, or the end of
         /// the input, is the cancel answer.
         /// </summary>
-        public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null)
+        public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null)
         {
             var ok = okText ?? DefaultOk;
             WriteHeader("Confirm", title, message);

@@ -43,11 +43,6 @@ namespace Android.Graphics
 
         public byte B { get; }
 
-        public int ToArgb()
-        {
-            return (A << 24) | (R << 16) | (G << 8) | B;
-        }
-
         public override string ToString()
         {
             return "Color [A=" + A + ", R=" + R + ", G=" + G + ", B=" + B + "]";

@@ -40,7 +40,7 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
                 layout.AddView(new AFrameLayout(Context));
                 _bottomNavigationView = new BottomNavigationView(Context)
                 {
-                    LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent)
+                    LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent)
                 };
                 layout.AddView(_bottomNavigationView);
                 AddView(layout);

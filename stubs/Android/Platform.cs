@@ -21,21 +21,16 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        public ElementChangedEventArgs(TElement newElement)
         {
-            OldElement = oldElement;
             NewElement = newElement;
         }
-
-        public TElement OldElement { get; }
 
         public TElement NewElement { get; }
     }
 
     public interface IVisualElementRenderer : IRegisterable
     {
-        VisualElement Element { get; }
-
         void SetElement(VisualElement element);
     }
 
@@ -66,8 +61,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public TElement Element { get; private set; }
 
-        VisualElement IVisualElementRenderer.Element => Element;
-
         void IVisualElementRenderer.SetElement(VisualElement element)
         {
             SetElement((TElement)element);
@@ -85,7 +78,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 element.PropertyChanged += OnElementPropertyChanged;
             }
-            OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, element));
+            OnElementChanged(new ElementChangedEventArgs<TElement>(element));
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)

@@ -9,7 +9,6 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0,
         CenterVertical = 16,
         Center = 17,
         Start = 8388611
@@ -65,8 +64,6 @@ namespace Android.Views
         {
         }
 
-        public int ChildCount => _children.Count;
-
         public void AddView(View child)
         {
             _children.Add(child);
@@ -83,13 +80,10 @@ namespace Android.Views
             public const int MatchParent = -1;
             public const int WrapContent = -2;
 
-            public LayoutParams(int width, int height)
+            public LayoutParams(int height)
             {
-                Width = width;
                 Height = height;
             }
-
-            public int Width { get; set; }
 
             public int Height { get; set; }
         }
@@ -113,7 +107,7 @@ namespace Android.Views
 
     public class WindowManagerLayoutParams : ViewGroup.LayoutParams
     {
-        public WindowManagerLayoutParams() : base(MatchParent, MatchParent)
+        public WindowManagerLayoutParams() : base(MatchParent)
         {
         }
 

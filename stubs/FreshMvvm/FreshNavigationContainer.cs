@@ -11,11 +11,6 @@ namespace FreshMvvm
     /// </summary>
     public class FreshNavigationContainer : NavigationPage, IFreshNavigationService
     {
-        public FreshNavigationContainer(Page page)
-            : this(page, Constants.DefaultNavigationServiceName)
-        {
-        }
-
         public FreshNavigationContainer(Page page, string navigationServiceName)
             : base(page)
         {
@@ -26,11 +21,8 @@ namespace FreshMvvm
             }
 
             pageModel.CurrentNavigationServiceName = navigationServiceName;
-            NavigationServiceName = navigationServiceName;
             FreshIOC.Container.Register<IFreshNavigationService>(this, navigationServiceName);
         }
-
-        public string NavigationServiceName { get; }
 
         public virtual Task PushPage(Page page, FreshBasePageModel model, bool modal = false, bool animate = true)
         {

@@ -10,11 +10,6 @@ namespace FreshMvvm
     /// </summary>
     public class FreshTabbedNavigationContainer : TabbedPage, IFreshNavigationService
     {
-        public FreshTabbedNavigationContainer()
-            : this(Constants.DefaultNavigationServiceName)
-        {
-        }
-
         public FreshTabbedNavigationContainer(string navigationServiceName)
         {
             NavigationServiceName = navigationServiceName;

@@ -5,12 +5,10 @@ using Xamarin.Forms;
 namespace FreshMvvm
 {
     /// <summary>
-    /// A navigation container, registered in FreshIOC under its NavigationServiceName.
+    /// A navigation container, registered in FreshIOC under its name.
     /// </summary>
     public interface IFreshNavigationService
     {
-        string NavigationServiceName { get; }
-
         Task PushPage(Page page, FreshBasePageModel model, bool modal = false, bool animate = true);
 
         Task PopPage(bool modal = false, bool animate = true);

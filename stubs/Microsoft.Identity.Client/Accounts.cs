@@ -5,23 +5,15 @@ namespace Microsoft.Identity.Client
     {
         string Username { get; }
 
-        string Environment { get; }
-
         AccountId HomeAccountId { get; }
     }
 
     public class AccountId
     {
-        public AccountId(string identifier, string objectId, string tenantId)
+        public AccountId(string tenantId)
         {
-            Identifier = identifier;
-            ObjectId = objectId;
             TenantId = tenantId;
         }
-
-        public string Identifier { get; }
-
-        public string ObjectId { get; }
 
         public string TenantId { get; }
     }
@@ -30,16 +22,13 @@ namespace Microsoft.Identity.Client
     {
         public string Username { get; set; }
 
-        public string Environment { get; set; }
-
-        public AccountId HomeAccountId => new AccountId(Username + "." + TenantId, Username, TenantId);
+        public AccountId HomeAccountId => new AccountId(TenantId);
 
         public string TenantId { get; set; }
     }
 
     public enum Prompt
     {
-        SelectAccount,
         ForceLogin,
         Consent,
         NoPrompt
@@ -47,18 +36,15 @@ namespace Microsoft.Identity.Client
 
     public class MsalException : System.Exception
     {
-        public MsalException(string errorCode, string errorMessage) : base(errorMessage)
+        public MsalException(string errorMessage) : base(errorMessage)
         {
-            ErrorCode = errorCode;
         }
-
-        public string ErrorCode { get; }
     }
 
     /// <summary>Thrown where the user ends interactive sign-in.</summary>
     public class MsalClientException : MsalException
     {
-        public MsalClientException(string errorCode, string errorMessage) : base(errorCode, errorMessage)
+        public MsalClientException(string errorMessage) : base(errorMessage)
         {
         }
     }
@@ -66,7 +52,7 @@ namespace Microsoft.Identity.Client
     /// <summary>Thrown by silent sign-in where no account or token can be used without the user.</summary>
     public class MsalUiRequiredException : MsalException
     {
-        public MsalUiRequiredException(string errorCode, string errorMessage) : base(errorCode, errorMessage)
+        public MsalUiRequiredException(string errorMessage) : base(errorMessage)
         {
         }
     }

@@ -101,7 +101,7 @@ namespace Microsoft.Identity.Client
             Console.WriteLine("Sign in: user name" + (string.IsNullOrEmpty(loginHint) ? "" : $" [{loginHint}]") + ":");
             var userName = Console.In.ReadLine()?.Trim();
             if (string.IsNullOrEmpty(userName))
-                throw new MsalClientException("authentication_canceled", "User canceled authentication.");
+                throw new MsalClientException("User canceled authentication.");
 
             lock (Gate)
             {
@@ -117,7 +117,7 @@ namespace Microsoft.Identity.Client
             lock (Gate)
             {
                 if (account == null || !ReadUserNames().Contains(account.Username, StringComparer.OrdinalIgnoreCase))
-                    throw new MsalUiRequiredException("user_null", "No account or login hint was passed to the AcquireTokenSilent call.");
+                    throw new MsalUiRequiredException("No account or login hint was passed to the AcquireTokenSilent call.");
 
                 if (!forceRefresh && Tokens.TryGetValue(account.Username, out var cached) && cached.ExpiresOn > DateTimeOffset.UtcNow.AddMinutes(1))
                     return cached;
@@ -138,7 +138,7 @@ namespace Microsoft.Identity.Client
         }
 
         private IAccount ToAccount(string userName) =>
-            new Account { Username = userName, Environment = "login.microsoftonline.com", TenantId = TenantId };
+            new Account { Username = userName, TenantId = TenantId };
 
         private static string Base64Url(string text) =>
             Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');

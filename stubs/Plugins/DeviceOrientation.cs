@@ -6,7 +6,6 @@ namespace Plugin.DeviceOrientation.Abstractions
 {
     public enum DeviceOrientations
     {
-        Undefined,
         Landscape,
         Portrait,
         LandscapeRight
@@ -20,8 +19,6 @@ namespace Plugin.DeviceOrientation.Abstractions
     public interface IDeviceOrientation
     {
         event EventHandler<OrientationChangedEventArgs> OrientationChanged;
-
-        DeviceOrientations CurrentOrientation { get; }
 
         void LockOrientation(DeviceOrientations orientation);
 

@@ -1,6 +1,5 @@
 // Stand-in for Plugin.Fingerprint (not served here): the members FenraLix calls. See README.md.
 using System;
-using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Fingerprint.Abstractions;
 
@@ -8,7 +7,6 @@ namespace Plugin.Fingerprint.Abstractions
 {
     public enum FingerprintAuthenticationResultStatus
     {
-        Unknown,
         Succeeded,
         FallbackRequested,
         Failed,
@@ -42,7 +40,7 @@ namespace Plugin.Fingerprint.Abstractions
     {
         Task<bool> IsAvailableAsync(bool allowAlternativeAuthentication = false);
 
-        Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig, CancellationToken cancellationToken = default(CancellationToken));
+        Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig);
     }
 }
 
@@ -76,7 +74,7 @@ namespace Plugin.Fingerprint
         /// "y"/"yes" = the finger matched, "n"/"no" = it did not (Failed), "many" = TooManyAttempts,
         /// "fallback" = FallbackRequested; empty or the end of input = Canceled.
         /// </summary>
-        public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig, CancellationToken cancellationToken = default(CancellationToken))
+        public Task<FingerprintAuthenticationResult> AuthenticateAsync(AuthenticationRequestConfiguration authRequestConfig)
         {
             Console.Out.WriteLine($"Fingerprint: {authRequestConfig.Title}");
             Console.Out.WriteLine(authRequestConfig.Reason);

@@ -1,7 +1,6 @@
 // Stand-in for Plugin.LocalNotification (not served here): the members FenraLix calls. See README.md.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Plugin.LocalNotification
 {
@@ -29,11 +28,6 @@ namespace Plugin.LocalNotification
 
     public interface INotificationService
     {
-        /// <summary>
-        /// The scheduled notifications, in the order shown.
-        /// </summary>
-        IReadOnlyList<NotificationRequest> PendingNotifications { get; }
-
         bool Show(NotificationRequest notificationRequest);
 
         bool CancelAll();
@@ -52,17 +46,6 @@ namespace Plugin.LocalNotification
     {
         private readonly object _gate = new object();
         private readonly List<NotificationRequest> _pending = new List<NotificationRequest>();
-
-        public IReadOnlyList<NotificationRequest> PendingNotifications
-        {
-            get
-            {
-                lock (_gate)
-                {
-                    return _pending.ToList();
-                }
-            }
-        }
 
         public bool Show(NotificationRequest notificationRequest)
         {

@@ -95,26 +95,6 @@ namespace Realms
             return _store.Snapshot<T>().AsQueryable();
         }
 
-        public void Remove(RealmObject obj)
-        {
-            if (obj == null)
-            {
-                throw new ArgumentNullException(nameof(obj));
-            }
-            CheckWriting();
-            if (obj.Store != _store)
-            {
-                throw new ArgumentException("The object is not in this Realm.", nameof(obj));
-            }
-            _store.Remove(obj);
-        }
-
-        public void RemoveAll<T>() where T : RealmObject
-        {
-            CheckWriting();
-            _store.RemoveAll(typeof(T));
-        }
-
         /// <summary>
         /// Removes every object of every class.
         /// </summary>

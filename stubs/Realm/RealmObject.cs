@@ -15,7 +15,7 @@ namespace Realms
         internal bool Removed { get; set; }
 
         /// <summary>
-        /// False once the object has been removed (Remove, RemoveAll, DeleteRealm).
+        /// False once the object has been removed (RemoveAll, DeleteRealm).
         /// </summary>
         [JsonIgnore]
         public bool IsValid => !Removed;

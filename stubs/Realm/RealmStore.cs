@@ -120,27 +120,6 @@ namespace Realms
             }
         }
 
-        public void Remove(RealmObject obj)
-        {
-            lock (_gate)
-            {
-                if (Objects(obj.GetType()).Remove(obj))
-                {
-                    obj.Removed = true;
-                }
-            }
-        }
-
-        public void RemoveAll(Type type)
-        {
-            lock (_gate)
-            {
-                var list = Objects(type);
-                list.ForEach(o => o.Removed = true);
-                list.Clear();
-            }
-        }
-
         public void RemoveAll()
         {
             lock (_gate)

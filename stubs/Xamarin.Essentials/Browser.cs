@@ -12,15 +12,6 @@ namespace Xamarin.Essentials
 
     public static class Browser
     {
-        public static Task<bool> OpenAsync(string uri, BrowserLaunchMode launchMode)
-        {
-            if (string.IsNullOrWhiteSpace(uri))
-            {
-                throw new ArgumentNullException(nameof(uri));
-            }
-            return OpenAsync(new Uri(uri), launchMode);
-        }
-
         public static Task<bool> OpenAsync(Uri uri, BrowserLaunchMode launchMode)
         {
             if (uri == null)

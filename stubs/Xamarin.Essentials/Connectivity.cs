@@ -3,8 +3,6 @@ namespace Xamarin.Essentials
 {
     public enum NetworkAccess
     {
-        Unknown = 0,
-        None = 1,
         Internet = 4
     }
 

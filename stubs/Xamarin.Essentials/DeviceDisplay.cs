@@ -5,28 +5,17 @@ namespace Xamarin.Essentials
 {
     public enum DisplayOrientation
     {
-        Unknown = 0,
         Portrait = 1,
         Landscape = 2
     }
 
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(DisplayOrientation orientation)
-        {
-            Orientation = orientation;
-        }
-
         public DisplayOrientation Orientation { get; }
     }
 
     public class DisplayInfoChangedEventArgs : EventArgs
     {
-        public DisplayInfoChangedEventArgs(DisplayInfo displayInfo)
-        {
-            DisplayInfo = displayInfo;
-        }
-
         public DisplayInfo DisplayInfo { get; }
     }
 

@@ -13,11 +13,10 @@ namespace Xamarin.Forms.Markup
             string path = ".",
             BindingMode mode = BindingMode.Default,
             IValueConverter converter = null,
-            object converterParameter = null,
             string stringFormat = null,
             object source = null) where TBindable : BindableObject
         {
-            bindable.SetBinding(targetProperty, new Binding(path, mode, converter, converterParameter, stringFormat, source));
+            bindable.SetBinding(targetProperty, new Binding(path, mode, converter, null, stringFormat, source));
             return bindable;
         }
     }

@@ -7,7 +7,7 @@ namespace ZXing.Net.Mobile.Forms
     /// <summary>
     /// An Image showing a barcode. Whenever BarcodeFormat, BarcodeValue or BarcodeOptions change,
     /// the value is encoded with ZXing.Net and the result put in Matrix (null while there is no
-    /// value, or when ZXing cannot encode it; EncodeError then says why).
+    /// value, or when ZXing cannot encode it).
     /// </summary>
     public class ZXingBarcodeImageView : Image
     {
@@ -46,12 +46,9 @@ namespace ZXing.Net.Mobile.Forms
         /// </summary>
         public BitMatrix Matrix { get; private set; }
 
-        public string EncodeError { get; private set; }
-
         private void Encode()
         {
             Matrix = null;
-            EncodeError = null;
             if (string.IsNullOrEmpty(BarcodeValue))
             {
                 return;
@@ -68,7 +65,7 @@ namespace ZXing.Net.Mobile.Forms
             }
             catch (System.Exception ex) when (ex is System.ArgumentException || ex is WriterException || ex is System.NotSupportedException)
             {
-                EncodeError = ex.Message;
+                // A value ZXing cannot encode leaves Matrix null.
             }
             OnPropertyChanged(nameof(Matrix));
         }

@@ -8,9 +8,7 @@ namespace Syncfusion.XForms.Buttons
     public enum Alignment
     {
         Start,
-        End,
-        Top,
-        Bottom
+        End
     }
 
     /// <summary>

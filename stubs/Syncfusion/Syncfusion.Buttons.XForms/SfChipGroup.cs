@@ -10,9 +10,7 @@ namespace Syncfusion.XForms.Buttons
     public enum SfChipsType
     {
         Input,
-        Choice,
-        Filter,
-        Action
+        Filter
     }
 
     /// <summary>

@@ -1,20 +1,11 @@
 // Stand-in for Syncfusion's SfSegmentedControl (assembly Syncfusion.Buttons.XForms, not served here): the
 // members FenraLix uses. See README.md.
-using System;
 using System.Collections;
 using System.Collections.Specialized;
 using Xamarin.Forms;
 
 namespace Syncfusion.XForms.Buttons
 {
-    public class SelectionChangedEventArgs : EventArgs
-    {
-        public int Index { get; internal set; }
-
-        /// <summary>The item of ItemsSource at Index (null if none).</summary>
-        public object Value { get; internal set; }
-    }
-
     public class SelectionIndicatorSettings : BindableObject
     {
         public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(SelectionIndicatorSettings), Color.Default);
@@ -37,7 +28,6 @@ namespace Syncfusion.XForms.Buttons
     /// <summary>
     /// One Label per item of ItemsSource, side by side; the label at SelectedIndex (two-way) has
     /// SelectionTextColor, the others FontColor. Tapping a label (its TapGestureRecognizer) selects it.
-    /// A change of SelectedIndex raises SelectionChanged.
     /// </summary>
     public class SfSegmentedControl : ContentView
     {
@@ -45,7 +35,7 @@ namespace Syncfusion.XForms.Buttons
             propertyChanged: (b, o, n) => ((SfSegmentedControl)b).OnItemsSourceChanged(o as INotifyCollectionChanged, n as INotifyCollectionChanged));
 
         public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(SfSegmentedControl), -1, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((SfSegmentedControl)b).OnSelectedIndexChanged());
+            propertyChanged: (b, o, n) => ((SfSegmentedControl)b).RebuildSegments());
 
         public static readonly BindableProperty VisibleSegmentsCountProperty = BindableProperty.Create(nameof(VisibleSegmentsCount), typeof(int), typeof(SfSegmentedControl), 0);
 
@@ -79,8 +69,6 @@ namespace Syncfusion.XForms.Buttons
         {
             Content = segments;
         }
-
-        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
         public IEnumerable ItemsSource
         {
@@ -176,18 +164,6 @@ namespace Syncfusion.XForms.Buttons
         private void OnItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             RebuildSegments();
-        }
-
-        private void OnSelectedIndexChanged()
-        {
-            RebuildSegments();
-            object value = null;
-            var index = SelectedIndex;
-            if (index >= 0 && index < segments.Children.Count)
-            {
-                value = segments.Children[index].BindingContext;
-            }
-            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs { Index = index, Value = value });
         }
 
         private void RebuildSegments()

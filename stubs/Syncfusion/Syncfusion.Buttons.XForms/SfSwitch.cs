@@ -8,9 +8,6 @@ namespace Syncfusion.XForms.Buttons
 {
     public class SwitchStateChangingEventArgs : CancelEventArgs
     {
-        public bool? OldValue { get; internal set; }
-
-        public bool? NewValue { get; internal set; }
     }
 
     /// <summary>
@@ -46,7 +43,7 @@ namespace Syncfusion.XForms.Buttons
 
         private void OnUserToggled()
         {
-            var args = new SwitchStateChangingEventArgs { OldValue = IsOn, NewValue = IsToggled };
+            var args = new SwitchStateChangingEventArgs();
             StateChanging?.Invoke(this, args);
             if (args.Cancel)
             {

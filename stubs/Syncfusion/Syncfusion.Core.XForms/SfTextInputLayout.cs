@@ -6,9 +6,7 @@ namespace Syncfusion.XForms.TextInputLayout
 {
     public enum ContainerType
     {
-        Filled,
-        Outlined,
-        None
+        Filled
     }
 
     /// <summary>A ContentView whose Content is InputView (the Entry), with the hint and colours FenraLix sets.</summary>

@@ -167,7 +167,7 @@ namespace Syncfusion.DataSource
                 if (group == null)
                 {
                     var old = previous?.FirstOrDefault(g => Equals(g.Key, key));
-                    group = new GroupResult(this, key, level + 1, old?.IsExpand ?? AutoExpandGroups);
+                    group = new GroupResult(this, key, old?.IsExpand ?? AutoExpandGroups);
                     result.Add(group);
                 }
                 group.AddRecord(record);

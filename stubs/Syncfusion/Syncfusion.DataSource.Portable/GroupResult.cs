@@ -19,11 +19,10 @@ namespace Syncfusion.DataSource.Extensions
         private readonly List<object> records = new List<object>();
         private bool isExpand;
 
-        internal GroupResult(DataSource owner, object key, int level, bool isExpand)
+        internal GroupResult(DataSource owner, object key, bool isExpand)
         {
             this.owner = owner;
             Key = key;
-            Level = level;
             this.isExpand = isExpand;
             Items = records.AsReadOnly();
         }
@@ -32,13 +31,8 @@ namespace Syncfusion.DataSource.Extensions
 
         public object Key { get; }
 
-        /// <summary>1 for a top-level group, 2 for its subgroups, and so on.</summary>
-        public int Level { get; }
-
         /// <summary>The records in this group (all levels below it).</summary>
         public IReadOnlyList<object> Items { get; }
-
-        public int Count => records.Count;
 
         public IReadOnlyList<GroupResult> SubGroups { get; private set; } = NoGroups;
 

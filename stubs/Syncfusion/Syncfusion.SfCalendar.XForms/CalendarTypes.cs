@@ -8,8 +8,7 @@ namespace Syncfusion.SfCalendar.XForms
 {
     public enum ViewMode
     {
-        MonthView,
-        YearView
+        MonthView
     }
 
     public enum InlineViewMode

@@ -13,11 +13,10 @@ namespace Syncfusion.SfCalendar.XForms
     /// <summary>
     /// A month calendar. It shows one month: that of MoveToDate once set, else today's. When it is first
     /// shown (it has a parent and a BindingContext) and whenever the shown month changes (MoveToDate in
-    /// another month, Forward, Backward), it raises MonthChanged and runs MonthChangedCommand with a
-    /// MonthChangedEventArgs. Its Content lists, with ShowInlineEvents, the DataSource events on SelectedDate
-    /// (two-way): one view each from MonthViewSettings.InlineItemTemplate (BindingContext the event; a
-    /// DataTemplateSelector gets this calendar as container), or a Label with the Subject when no template
-    /// is picked.
+    /// another month, Forward), it runs MonthChangedCommand with a MonthChangedEventArgs. Its Content lists,
+    /// with ShowInlineEvents, the DataSource events on SelectedDate (two-way): one view each from
+    /// MonthViewSettings.InlineItemTemplate (BindingContext the event; a DataTemplateSelector gets this
+    /// calendar as container), or a Label with the Subject when no template is picked.
     /// </summary>
     public class SfCalendar : ContentView
     {
@@ -58,8 +57,6 @@ namespace Syncfusion.SfCalendar.XForms
             MonthViewSettings = new MonthViewSettings();
             Content = inlineEvents;
         }
-
-        public event EventHandler<MonthChangedEventArgs> MonthChanged;
 
         public CalendarEventCollection DataSource
         {
@@ -135,12 +132,6 @@ namespace Syncfusion.SfCalendar.XForms
             ShowMonth(shownMonth.AddMonths(1));
         }
 
-        /// <summary>Stands in for the user swiping to the previous month (not before MinDate's month).</summary>
-        public void Backward()
-        {
-            ShowMonth(shownMonth.AddMonths(-1));
-        }
-
         protected override void OnParentSet()
         {
             base.OnParentSet();
@@ -189,7 +180,6 @@ namespace Syncfusion.SfCalendar.XForms
         private void RaiseMonthChanged()
         {
             var args = new MonthChangedEventArgs { CurrentValue = shownMonth };
-            MonthChanged?.Invoke(this, args);
             var command = MonthChangedCommand;
             if (command != null && command.CanExecute(args))
             {

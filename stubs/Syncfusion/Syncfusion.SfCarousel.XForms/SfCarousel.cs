@@ -16,8 +16,8 @@ namespace Syncfusion.SfCarousel.XForms
     /// <summary>
     /// A ContentView holding a row of item views, one per item of ItemsSource, made from ItemTemplate
     /// (BindingContext the item) and sized ItemWidth x ItemHeight, ItemSpacing apart. With AllowLoadMore
-    /// only the first LoadMoreItemsCount items are shown, followed by LoadMoreView while more remain;
-    /// LoadMore shows LoadMoreItemsCount more. The row is made again when the collection changes.
+    /// only the first LoadMoreItemsCount items are shown, followed by LoadMoreView while more remain.
+    /// The row is made again when the collection changes.
     /// </summary>
     public class SfCarousel : ContentView
     {
@@ -108,15 +108,6 @@ namespace Syncfusion.SfCarousel.XForms
         {
             get => (View)GetValue(LoadMoreViewProperty);
             set => SetValue(LoadMoreViewProperty, value);
-        }
-
-        /// <summary>
-        /// Stands in for the user tapping LoadMoreView: LoadMoreItemsCount more items are shown.
-        /// </summary>
-        public void LoadMore()
-        {
-            shownCount += LoadMoreItemsCount;
-            RebuildViews();
         }
 
         private void OnItemsSourceChanged(INotifyCollectionChanged oldItems, INotifyCollectionChanged newItems)

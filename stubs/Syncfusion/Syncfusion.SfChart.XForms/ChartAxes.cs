@@ -13,9 +13,7 @@ namespace Syncfusion.SfChart.XForms
     public enum EdgeLabelsDrawingMode
     {
         Center,
-        Shift,
-        Fit,
-        Hide
+        Shift
     }
 
     public abstract class ChartAxis : BindableObject

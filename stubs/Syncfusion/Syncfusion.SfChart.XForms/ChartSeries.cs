@@ -7,8 +7,7 @@ namespace Syncfusion.SfChart.XForms
     public enum ChartLegendIcon
     {
         SeriesType,
-        Rectangle,
-        Circle
+        Rectangle
     }
 
     /// <summary>Metro is the default palette; FenraLix uses Custom in XAML and as (ChartColorPalette)5 in code.</summary>
@@ -21,9 +20,7 @@ namespace Syncfusion.SfChart.XForms
     public enum DataMarkerLabelPosition
     {
         Auto,
-        Inner,
-        Center,
-        Outer
+        Inner
     }
 
     public abstract class ChartSeries : BindableObject

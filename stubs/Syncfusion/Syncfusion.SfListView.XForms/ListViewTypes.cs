@@ -11,14 +11,12 @@ namespace Syncfusion.ListView.XForms
     {
         None,
         Single,
-        SingleDeselect,
         Multiple
     }
 
     public enum AutoFitMode
     {
         None,
-        Height,
         DynamicHeight
     }
 
@@ -40,15 +38,10 @@ namespace Syncfusion.ListView.XForms
     public class ItemSelectionChangingEventArgs : CancelEventArgs
     {
         public IList<object> AddedItems { get; set; }
-
-        public IList<object> RemovedItems { get; set; }
     }
 
     public class ItemSelectionChangedEventArgs : EventArgs
     {
-        public IList<object> AddedItems { get; set; }
-
-        public IList<object> RemovedItems { get; set; }
     }
 
     /// <summary>How the list arranges its rows (kept for the platform).</summary>

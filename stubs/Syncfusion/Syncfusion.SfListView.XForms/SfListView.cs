@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows.Input;
 using Syncfusion.DataSource.Extensions;
 using Syncfusion.StandIn;
@@ -40,8 +39,6 @@ namespace Syncfusion.ListView.XForms
             propertyChanged: (b, o, n) => ((SfListView)b).OnDataSourceChanged((Syncfusion.DataSource.DataSource)o, (Syncfusion.DataSource.DataSource)n));
 
         public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(SelectionMode), typeof(SfListView), SelectionMode.Single);
-
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(SfListView), null, BindingMode.TwoWay);
 
         public static readonly BindableProperty SelectedItemsProperty = BindableProperty.Create(nameof(SelectedItems), typeof(ObservableCollection<object>), typeof(SfListView), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((SfListView)b).OnSelectedItemsChanged((ObservableCollection<object>)o, (ObservableCollection<object>)n));
@@ -110,12 +107,6 @@ namespace Syncfusion.ListView.XForms
         {
             get => (SelectionMode)GetValue(SelectionModeProperty);
             set => SetValue(SelectionModeProperty, value);
-        }
-
-        public object SelectedItem
-        {
-            get => GetValue(SelectedItemProperty);
-            set => SetValue(SelectedItemProperty, value);
         }
 
         public ObservableCollection<object> SelectedItems
@@ -205,10 +196,8 @@ namespace Syncfusion.ListView.XForms
         /// <summary>
         /// Stands in for the user selecting the row of <paramref name="item"/> (a record). Nothing happens with
         /// SelectionMode None. Single selects it in place of the selection (no change if already selected);
-        /// SingleDeselect does so too, but unselects it if selected; Multiple adds it, or removes it if selected.
-        /// SelectionChanging comes first and may Cancel; then SelectedItems (the same collection, changed in
-        /// place) and SelectedItem (the item added, else the last one left) are updated and SelectionChanged is
-        /// raised.
+        /// Multiple adds it, or removes it if selected. SelectionChanging comes first and may Cancel; then
+        /// SelectedItems (the same collection, changed in place) is updated and SelectionChanged is raised.
         /// </summary>
         public void SelectItem(object item)
         {
@@ -232,11 +221,7 @@ namespace Syncfusion.ListView.XForms
             }
             else if (isSelected)
             {
-                if (mode == SelectionMode.Single)
-                {
-                    return;
-                }
-                removed.Add(item);
+                return;
             }
             else
             {
@@ -244,7 +229,7 @@ namespace Syncfusion.ListView.XForms
                 added.Add(item);
             }
 
-            var changing = new ItemSelectionChangingEventArgs { AddedItems = added.AsReadOnly(), RemovedItems = removed.AsReadOnly() };
+            var changing = new ItemSelectionChangingEventArgs { AddedItems = added.AsReadOnly() };
             SelectionChanging?.Invoke(this, changing);
             if (changing.Cancel)
             {
@@ -262,7 +247,6 @@ namespace Syncfusion.ListView.XForms
                 {
                     selected.Add(entry);
                 }
-                SelectedItem = added.Count > 0 ? item : selected.LastOrDefault();
             }
             finally
             {
@@ -272,7 +256,7 @@ namespace Syncfusion.ListView.XForms
             {
                 RebuildViews();
             }
-            SelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs { AddedItems = added.AsReadOnly(), RemovedItems = removed.AsReadOnly() });
+            SelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs());
         }
 
         private void OnItemsSourceChanged()

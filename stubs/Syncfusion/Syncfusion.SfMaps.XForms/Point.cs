@@ -4,8 +4,5 @@ namespace Syncfusion.Drawing
 {
     public struct Point
     {
-        public double X { get; set; }
-
-        public double Y { get; set; }
     }
 }

@@ -16,8 +16,7 @@ namespace Syncfusion.SfMaps.XForms
     public enum MarkerAlignment
     {
         Near,
-        Center,
-        Far
+        Center
     }
 
     /// <summary>A pin on the map; Latitude and Longitude are decimal-degree strings.</summary>

@@ -29,14 +29,6 @@ namespace Syncfusion.SfPullToRefresh.XForms
 
         public static readonly BindableProperty TransitionModeProperty = BindableProperty.Create(nameof(TransitionMode), typeof(TransitionType), typeof(SfPullToRefresh), TransitionType.SlideOnTop);
 
-        public static readonly BindableProperty PullingThresholdProperty = BindableProperty.Create(nameof(PullingThreshold), typeof(double), typeof(SfPullToRefresh), 100d);
-
-        public static readonly BindableProperty RefreshContentProperty = BindableProperty.Create(nameof(RefreshContent), typeof(View), typeof(SfPullToRefresh), null);
-
-        public static readonly BindableProperty RefreshContentHeightProperty = BindableProperty.Create(nameof(RefreshContentHeight), typeof(double), typeof(SfPullToRefresh), 48d);
-
-        public static readonly BindableProperty RefreshContentWidthProperty = BindableProperty.Create(nameof(RefreshContentWidth), typeof(double), typeof(SfPullToRefresh), 48d);
-
         public View PullableContent
         {
             get => (View)GetValue(PullableContentProperty);
@@ -67,33 +59,8 @@ namespace Syncfusion.SfPullToRefresh.XForms
             set => SetValue(TransitionModeProperty, value);
         }
 
-        public double PullingThreshold
-        {
-            get => (double)GetValue(PullingThresholdProperty);
-            set => SetValue(PullingThresholdProperty, value);
-        }
-
-        /// <summary>The view shown while pulling (kept; the stand-in shows no progress).</summary>
-        public View RefreshContent
-        {
-            get => (View)GetValue(RefreshContentProperty);
-            set => SetValue(RefreshContentProperty, value);
-        }
-
-        public double RefreshContentHeight
-        {
-            get => (double)GetValue(RefreshContentHeightProperty);
-            set => SetValue(RefreshContentHeightProperty, value);
-        }
-
-        public double RefreshContentWidth
-        {
-            get => (double)GetValue(RefreshContentWidthProperty);
-            set => SetValue(RefreshContentWidthProperty, value);
-        }
-
         /// <summary>
-        /// Stands in for the user pulling the content down past PullingThreshold: unless a refresh is already
+        /// Stands in for the user pulling the content down: unless a refresh is already
         /// running (IsRefreshing), runs RefreshCommand if it can execute. The command's owner reports the
         /// refresh through IsRefreshing (FenraLix binds it to its busy flag, and its refresh commands do nothing
         /// while busy, so the command runs before IsRefreshing is touched).
