@@ -7,6 +7,7 @@ using FenraLix.Features.Maps;
 using FenraLix.Models;
 using FenraLix.NavigationContainers;
 using FenraLix.Tests.Support;
+using static FenraLix.Tests.Support.Screen;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
@@ -21,29 +22,13 @@ namespace FenraLix.Tests
     /// <summary>Courses and the course popup, contacts, recordings, assessments, timetable, calendar and maps.</summary>
     public class CoursesTests
     {
-        private static IEnumerable<Element> All(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
-
-        /// <summary>The texts of the labels the user can see in the element (hidden parents hide them).</summary>
-        private static List<string> Shown(Element element) =>
-            element is VisualElement view && !view.IsVisible ? new List<string>()
-            : (element is Label label ? new List<string> { label.Text } : new List<string>())
-                .Concat(((IElementController)element).LogicalChildren.SelectMany(Shown)).ToList();
-
         private static SfListView ListOf(AppSession session, object items) =>
             All(session.FrontPage).OfType<SfListView>().Single(x => x.ItemsSource == items);
-
-        private static Task Printed(AppSession session, string line) =>
-            AppSession.Eventually(() => session.Console.Output.Contains(line) ? line : null);
 
         /// <summary>Once Home has loaded, opens the More tab and taps the item with this Id.</summary>
         private static async Task<TPageModel> FromMore<TPageModel>(AppSession session, string id) where TPageModel : class
         {
-            var home = await session.Front<HomePageModel>();
-            await AppSession.Eventually(() => home.Button1 != null && !home.IsBusy);
-            var more = await session.SelectTab<MorePageModel>();
-            await AppSession.Eventually(() => more.MenuItemTapCommand);
-            more.MenuItemTapCommand.Execute(more.MenuItems.Single(x => x.Id == id));
+            await session.TapMore(id);
             return await session.Front<TPageModel>();
         }
 
@@ -78,7 +63,7 @@ namespace FenraLix.Tests
                 new[] { "Moodle", "Recordings", "eReadings", "Course Outline", "Contacts", "MCE" }.Select(x => ButtonOf(popup, x).IsEnabled));
             ButtonOf(popup, "Moodle").SendClicked();
 
-            await Printed(session, "Browser: https://learn.uni.example/course/view.php?idnumber=011113-2530");
+            await session.Printed("Browser: https://learn.uni.example/course/view.php?idnumber=011113-2530");
             Assert.Empty(PopupNavigation.Instance.PopupStack);
             foreach (var (course, button, url) in new[]
             {
@@ -88,7 +73,7 @@ namespace FenraLix.Tests
             })
             {
                 ButtonOf(await OpenPopup(session, courses, course), button).SendClicked();
-                await Printed(session, "Browser: " + url);
+                await session.Printed("Browser: " + url);
             }
         }
 
@@ -121,13 +106,13 @@ namespace FenraLix.Tests
             Assert.Contains("Class: 12345", Shown(session.FrontPage));
 
             contacts.PhoneStaffCommand.Execute(contacts.CourseContacts.Single(x => x.EmployeeName == "Dr Kim Lowe"));
-            await Printed(session, "PhoneDialer: +61 8 5550 1001");
+            await session.Printed("PhoneDialer: +61 8 5550 1001");
             session.Console.Answer("+61 8 5550 2002");
             contacts.PhoneStaffCommand.Execute(contacts.CourseContacts.Single(x => x.EmployeeName == "Pat Nguyen"));
-            await Printed(session, "PhoneDialer: +61 8 5550 2002");
+            await session.Printed("PhoneDialer: +61 8 5550 2002");
             Assert.Contains("[action sheet] Select Phone Number:", session.Console.Output);
             contacts.EmailStaffCommand.Execute(contacts.CourseContacts.Single(x => x.EmployeeName == "Pat Nguyen"));
-            await Printed(session, "pat.nguyen@uni.example");
+            await session.Printed("pat.nguyen@uni.example");
             await session.FrontPage.Navigation.PopAsync();
             await session.Front<CoursesPageModel>();
         }
@@ -147,7 +132,7 @@ namespace FenraLix.Tests
 
             list.TapItem(recordings.Recordings.Single(x => x.SessionName == "Normalisation walkthrough"));
 
-            await Printed(session, "Browser: https://video.uni.example/viewer?course=011113&session=");
+            await session.Printed("Browser: https://video.uni.example/viewer?course=011113&session=");
         }
 
         [Fact]
@@ -163,13 +148,13 @@ namespace FenraLix.Tests
             foreach (var tap in All(card).SelectMany(x => (x as View)?.GestureRecognizers ?? new List<IGestureRecognizer>()).OfType<TapGestureRecognizer>())
                 tap.Command.Execute(tap.CommandParameter);
 
-            await Printed(session, "Browser: https://learn.uni.example/mod/assign/view.php?id=50201");
-            await Printed(session, "Browser: https://learn.uni.example/extension/request?cmid=50201");
+            await session.Printed("Browser: https://learn.uni.example/mod/assign/view.php?id=50201");
+            await session.Printed("Browser: https://learn.uni.example/extension/request?cmid=50201");
             All(session.FrontPage).OfType<SfSegmentedControl>().Single().SelectedIndex = 1;
             await AppSession.Eventually(() => assessments.PrevAssessmentsAvail && !assessments.IsBusy);
             Assert.Contains("Assignment 1: Algorithms", Shown(session.FrontPage));
             ListOf(session, assessments.PrevAssessments).TapItem(assessments.PrevAssessments.Single(x => x.AssessmentName == "Final Report"));
-            await Printed(session, "Browser: https://learn.uni.example/mod/assign/view.php?id=40001");
+            await session.Printed("Browser: https://learn.uni.example/mod/assign/view.php?id=40001");
         }
 
         [Fact]
@@ -185,9 +170,9 @@ namespace FenraLix.Tests
             Assert.Contains("Individual extension granted", Shown(session.FrontPage));
             Assert.DoesNotContain("Submitted", Shown(session.FrontPage));
             ButtonOf(session.FrontPage, "Submit").SendClicked();
-            await Printed(session, "Browser: https://learn.uni.example/mod/assign/view.php?id=50201");
+            await session.Printed("Browser: https://learn.uni.example/mod/assign/view.php?id=50201");
             ButtonOf(session.FrontPage, "Request extension").SendClicked();
-            await Printed(session, "Browser: https://learn.uni.example/extension/request?cmid=50201");
+            await session.Printed("Browser: https://learn.uni.example/extension/request?cmid=50201");
         }
 
         [Fact]
@@ -212,7 +197,7 @@ namespace FenraLix.Tests
             var map = await session.Front<MapsPageModel>();
             Assert.Equal("Building B", (await AppSession.Eventually(() => map.MapMarker)).Label);
             map.GetDirectionsCommand.Execute(null);
-            await Printed(session, "Map: -31.9503,115.8602 Building B");
+            await session.Printed("Map: -31.9503,115.8602 Building B");
         }
 
         [Fact]
@@ -276,7 +261,7 @@ namespace FenraLix.Tests
             Assert.Contains("Lakeside", Shown(session.FrontPage));
 
             maps.OpenFloorPlansCommand.Execute(city);
-            await Printed(session, "Browser: https://www.uni.example/maps/city-floorplans");
+            await session.Printed("Browser: https://www.uni.example/maps/city-floorplans");
             maps.OpenMapCommand.Execute(city);
             var map = await session.Front<MapsPageModel>();
             Assert.Equal("City", (await AppSession.Eventually(() => map.MapMarker)).Label);

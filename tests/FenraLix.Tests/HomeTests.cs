@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using FenraLix.Features;
 using FenraLix.Models;
 using FenraLix.Tests.Support;
+using static FenraLix.Tests.Support.Screen;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfCarousel.XForms;
@@ -15,15 +16,6 @@ namespace FenraLix.Tests
 {
     public class HomeTests
     {
-        /// <summary>The texts of the labels the user can see in the element (hidden parents hide them).</summary>
-        private static List<string> Shown(Element element) =>
-            element is VisualElement view && !view.IsVisible ? new List<string>()
-            : (element is Label label ? new List<string> { label.Text } : new List<string>())
-                .Concat(((IElementController)element).LogicalChildren.SelectMany(Shown)).ToList();
-
-        private static IEnumerable<Element> All(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
-
         /// <summary>The texts shown on the first card of the carousel that shows these items.</summary>
         private static List<string> FirstCard(Page page, object items) =>
             Shown(((Layout<View>)All(page).OfType<SfCarousel>().Single(x => x.ItemsSource == items).Content).Children[0]);

@@ -13,29 +13,14 @@ namespace FenraLix.Tests
 {
     public class MoreMenuTests
     {
-        /// <summary>Opens the More tab and taps the menu item with the given Id; returns the More page model.</summary>
-        private static async Task<MorePageModel> TapMore(AppSession session, string id)
-        {
-            // Home loads on its own threads after sign-in; let it finish before the More tab is laid out.
-            var home = await session.Front<HomePageModel>();
-            await AppSession.Eventually(() => home.Button1 != null && !home.IsBusy);
-            var more = await session.SelectTab<MorePageModel>();
-            await AppSession.Eventually(() => more.MenuItemTapCommand);
-            more.MenuItemTapCommand.Execute(more.MenuItems.Single(x => x.Id == id));
-            return more;
-        }
-
-        private static Task<string> Printed(AppSession session, string line) =>
-            AppSession.Eventually(() => session.Console.Output.Contains(line) ? line : null);
-
         [Fact]
         public async Task MoreMenuGroupsThePagesWithoutHiddenAndOpensDirectUrlsInTheBrowser()
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            var more = await TapMore(session, "EM");
+            var more = await session.TapMore("EM");
 
-            await Printed(session, "Browser: https://mail.uni.example");
+            await session.Printed("Browser: https://mail.uni.example");
             var listView = session.FrontPage.FindByName<SfListView>("listView");
             Assert.Equal(new[] { "Account", "Campus", "Help", "Study" }, listView.DataSource.Groups.Select(g => (string)g.Key));
             Assert.Equal(new[] { "SD", "IT", "SS", "UL", "SB", "AS", "EM" },
@@ -48,7 +33,7 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("jones02b");
 
-            var more = await TapMore(session, "ST");
+            var more = await session.TapMore("ST");
 
             var settings = await session.Front<SettingsPageModel>();
             await AppSession.Eventually(() => settings.SettingsAvail);
@@ -61,7 +46,7 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await TapMore(session, "AN");
+            await session.TapMore("AN");
 
             var announcements = await session.Front<AnnouncementsPageModel>();
             await AppSession.Eventually(() => announcements.AnnouncementTapCommand);
@@ -78,7 +63,7 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await TapMore(session, "SD");
+            await session.TapMore("SD");
 
             var directory = await session.Front<StaffDirectoryPageModel>();
             directory.SearchCriteria = "nguyen";
@@ -88,9 +73,9 @@ namespace FenraLix.Tests
             Assert.Equal("Nguyen, Pat", pat.LabelName);
             session.Console.Answer("+61 8 5550 2002");
             directory.PhoneStaffCommand.Execute(pat);
-            await Printed(session, "PhoneDialer: +61 8 5550 2002");
+            await session.Printed("PhoneDialer: +61 8 5550 2002");
             directory.EmailStaffCommand.Execute(pat);
-            await Printed(session, "Email: to=pat.nguyen@uni.example");
+            await session.Printed("Email: to=pat.nguyen@uni.example");
         }
 
         [Fact]
@@ -98,7 +83,7 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await TapMore(session, "SD");
+            await session.TapMore("SD");
 
             var directory = await session.Front<StaffDirectoryPageModel>();
             directory.SearchCriteria = "nobody";
@@ -112,17 +97,17 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await TapMore(session, "IT");
+            await session.TapMore("IT");
 
             var helpDesk = await session.Front<ItHelpDeskPageModel>();
             await AppSession.Eventually(() => helpDesk.ButtonTapCommand);
             Assert.Contains(session.FrontPage.Descendants().OfType<Label>(), l => l.Text == "The IT help desk is open 8am to 8pm weekdays and 10am to 4pm weekends.");
             foreach (var button in new[] { "ASKIT", "ONLINE", "PHONE", "EMAIL" })
                 helpDesk.ButtonTapCommand.Execute(button);
-            await Printed(session, "Browser: https://ask.uni.example/it\n");
-            await Printed(session, "Browser: https://ask.uni.example/it/log-a-call");
-            await Printed(session, "PhoneDialer: +61 8 5550 5000");
-            await Printed(session, "Email: to=ithelp@uni.example");
+            await session.Printed("Browser: https://ask.uni.example/it\n");
+            await session.Printed("Browser: https://ask.uni.example/it/log-a-call");
+            await session.Printed("PhoneDialer: +61 8 5550 5000");
+            await session.Printed("Email: to=ithelp@uni.example");
         }
 
         [Fact]
@@ -130,15 +115,15 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await TapMore(session, "SE");
+            await session.TapMore("SE");
 
             var security = await session.Front<CampusSecurityPageModel>();
             await AppSession.Eventually(() => security.SecurityLocationCommand);
             foreach (var button in new[] { "PHONE", "APP", "UNISAFE" })
                 security.ButtonTapCommand.Execute(button);
-            await Printed(session, "PhoneDialer: 0800 000 000");
-            await Printed(session, "Browser: https://apps.example/android/safezone");
-            await Printed(session, "Browser: https://www.uni.example/security/escort");
+            await session.Printed("PhoneDialer: 0800 000 000");
+            await session.Printed("Browser: https://apps.example/android/safezone");
+            await session.Printed("Browser: https://www.uni.example/security/escort");
             security.SecurityLocationCommand.Execute(security.CampusSecurityData.Locations[1]);
             var map = await session.Front<MapsPageModel>();
             await AppSession.Eventually(() => map.IsMapVisible);
@@ -151,14 +136,14 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await TapMore(session, "SS");
+            await session.TapMore("SS");
 
             var status = await session.Front<ServiceStatusPageModel>();
             await AppSession.Eventually(() => status.ServiceStatusDataAvail && !status.IsBusy);
             Assert.Equal("Some systems have minor issues.", status.ServiceStatusText);
             Assert.Equal("Campus Wi-Fi", status.Systems[0].Name);
             status.OpenStatusTapCommand.Execute(null);
-            await Printed(session, "Browser: https://status.uni.example\n");
+            await session.Printed("Browser: https://status.uni.example\n");
         }
 
         [Fact]
@@ -166,13 +151,13 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await TapMore(session, "UL");
+            await session.TapMore("UL");
 
             var links = await session.Front<UsefulAppsLinksPageModel>();
             await AppSession.Eventually(() => links.ItemsAvail);
             Assert.Equal(new[] { "EMAIL", "LMS", "APP_AUTH_A", "FEEDBACK" }, links.AppsLinks.Select(x => x.Key));
             links.ItemTapCommand.Execute(links.AppsLinks[2]);
-            await Printed(session, "Browser: https://apps.example/android/authenticator");
+            await session.Printed("Browser: https://apps.example/android/authenticator");
         }
 
         [Fact]
@@ -180,14 +165,14 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await TapMore(session, "AB");
+            await session.TapMore("AB");
 
             var about = await session.Front<AboutPageModel>();
             await AppSession.Eventually(() => about.LinkCommand);
             Assert.Equal("Alex Smith (110000001)", about.AboutContent.LoggedInAs);
             Assert.StartsWith("1.0.0", about.AboutContent.AppVersion);
             about.LinkCommand.Execute(about.AboutContent.UsageUrl);
-            await Printed(session, "Browser: https://www.uni.example/policies/acceptable-use");
+            await session.Printed("Browser: https://www.uni.example/policies/acceptable-use");
         }
 
         [Fact]
@@ -195,7 +180,7 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await TapMore(session, "SB");
+            await session.TapMore("SB");
 
             await session.Front<SuggestionBoxPageModel>();
             Assert.Equal("Suggestion Box", session.FrontPage.Title);

@@ -86,12 +86,7 @@ namespace FenraLix.Tests
             MessagingCenter.Send(recording, "ShowTabNav");
             Assert.Equal((ViewGroup.LayoutParams.WrapContent, false), (bar.LayoutParameters.Height, FullScreen()));
 
-            // Home loads on its own threads after sign-in; let it finish before the More tab is laid out.
-            var home = await session.Front<HomePageModel>();
-            await AppSession.Eventually(() => home.Button1 != null && !home.IsBusy);
-            var more = await session.SelectTab<MorePageModel>();
-            await AppSession.Eventually(() => more.MenuItemTapCommand);
-            more.MenuItemTapCommand.Execute(more.MenuItems.Single(x => x.Id == "ST"));
+            var more = await session.TapMore("ST");
             await session.Front<SettingsPageModel>();
             bar.SelectedItemId = bar.SelectedItemId;
             Assert.Same(more, await session.Front<MorePageModel>());

@@ -76,6 +76,25 @@ namespace FenraLix.Tests.Support
         }
 
         /// <summary>
+        /// Once Home has loaded, opens the More tab and taps the menu item with this Id; returns the
+        /// More page model.
+        /// </summary>
+        public async Task<NavigationContainers.MorePageModel> TapMore(string id)
+        {
+            var home = await Front<Features.HomePageModel>();
+            await Eventually(() => home.Button1 != null && !home.IsBusy);
+            var more = await SelectTab<NavigationContainers.MorePageModel>();
+            await Eventually(() => more.MenuItemTapCommand);
+            more.MenuItemTapCommand.Execute(more.MenuItems.Single(x => x.Id == id));
+            return more;
+        }
+
+        /// <summary>
+        /// Waits until the app has printed the line (a browser, dialer, email or map stand-in's line).
+        /// </summary>
+        public Task<string> Printed(string line) => Eventually(() => Console.Output.Contains(line) ? line : null);
+
+        /// <summary>
         /// Starts the app again on the same device, as the next start of the program.
         /// </summary>
         public void Restart(params string[] answers)
