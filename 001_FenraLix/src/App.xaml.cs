@@ -51,17 +51,6 @@ namespace FenraLix
             MainPage = Bootstrapper.CreatePage(launchMessage);
         }
 
-        protected override void OnStart()
-        {
-            // Not awaited: the check tells its subscribers when it is done.
-            _ = Bootstrapper.CheckIsValidAppVersion();
-        }
-
-        protected override void OnResume()
-        {
-            _ = Bootstrapper.CheckIsValidAppVersion();
-        }
-
 #pragma warning disable RCS1213 // Remove unused member declaration.
 
         #region Public Methods

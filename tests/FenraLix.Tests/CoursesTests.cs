@@ -234,6 +234,7 @@ namespace FenraLix.Tests
                 session.Api.State.Data.Assessments.Single(x => x.User == "jones02b" && x.Name == "Final Exam").DueOffset = offset;
                 session.Api.State.Data.Assessments.Single(x => x.User == "jones02b" && x.Name == "Case Study").DueOffset = offset;
                 session.Api.State.Data.Classes.Single(x => x.User == "jones02b" && x.ClassType == "Seminar").Weekday = fromMonday + 1;
+                session.Api.State.Data.Calendar.Single(x => x.User == "jones02b" && x.Title == "Census date").DayOffset = offset;
             }
 
             calendar.RefreshCommand.Execute(null);
@@ -242,7 +243,15 @@ namespace FenraLix.Tests
             Assert.Equal((Color)Application.Current.Resources["Exam"], events.Single(x => x.Subject == "Final Exam").Color);
             Assert.Equal((Color)Application.Current.Resources["Assessment"], events.Single(x => x.Subject == "Case Study").Color);
             Assert.Equal((Color)Application.Current.Resources["Class"], events.First(x => x.Subject == "MKTG 1001 Seminar").Color);
-            All(session.FrontPage).OfType<SfCalendar>().Single().Forward();
+            // The selected day's entries: each type in its template; another event in none, shown with its time.
+            var sfCalendar = All(session.FrontPage).OfType<SfCalendar>().Single();
+            var entries = await AppSession.Eventually(() => ((Layout<View>)sfCalendar.Content).Children.Count >= 4 ? ((Layout<View>)sfCalendar.Content).Children : null);
+            var views = entries.ToDictionary(x => ((CalendarInlineEvent)x.BindingContext).Subject);
+            Assert.IsType<Features.Calendar.ExamTemplate>(views["Final Exam"]);
+            Assert.IsType<AssessmentTemplate>(views["Case Study"]);
+            Assert.IsType<ClassTemplate>(views["MKTG 1001 Seminar"]);
+            Assert.Equal("Census date, all day", Assert.IsType<Label>(views["Census date"]).Text);
+            sfCalendar.Forward();
             await AppSession.Eventually(() => calendar.MonthEvents != events && !calendar.IsBusy);
             Assert.DoesNotContain(calendar.MonthEvents, x => x.Subject == "Final Exam");
 

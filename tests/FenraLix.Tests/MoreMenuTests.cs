@@ -115,7 +115,7 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("smith01a");
 
-            await session.TapMore("SE");
+            await session.TapMore("CS");
 
             var security = await session.Front<CampusSecurityPageModel>();
             await AppSession.Eventually(() => security.SecurityLocationCommand);

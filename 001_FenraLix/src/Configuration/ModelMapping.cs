@@ -21,9 +21,6 @@ namespace FenraLix.Configuration
         public static void SetUp()
         {
             Mapper.Initialize(cfg => {
-                // Pairs that the page models map and no CreateMap below declares are made on
-                // first use.
-                cfg.CreateMissingTypeMaps = true;
                 // Members map by their whole names. Splitting names to flatten nested members
                 // makes AutoMapper search LINQ's extension methods, which fails on newer runtimes.
                 cfg.DestinationMemberNamingConvention = new WholeNameConvention();

@@ -16,7 +16,7 @@ namespace Syncfusion.SfCalendar.XForms
     /// another month, Forward), it runs MonthChangedCommand with a MonthChangedEventArgs. Its Content lists,
     /// with ShowInlineEvents, the DataSource events on SelectedDate (two-way): one view each from
     /// MonthViewSettings.InlineItemTemplate (BindingContext the event; a DataTemplateSelector gets this
-    /// calendar as container), or a Label with the Subject when no template is picked.
+    /// calendar as container), or a Label with the Subject and time when no template is picked.
     /// </summary>
     public class SfCalendar : ContentView
     {
@@ -240,7 +240,7 @@ namespace Syncfusion.SfCalendar.XForms
             foreach (var calendarEvent in onDay)
             {
                 var view = TemplateViews.Create(MonthViewSettings?.InlineItemTemplate, calendarEvent, this)
-                    ?? new Label { Text = calendarEvent.Subject, BindingContext = calendarEvent };
+                    ?? new Label { Text = calendarEvent.Subject + (calendarEvent.IsAllDay ? ", all day" : $", {calendarEvent.StartTime:h:mm tt} - {calendarEvent.EndTime:h:mm tt}"), BindingContext = calendarEvent };
                 inlineEvents.Children.Add(view);
             }
         }

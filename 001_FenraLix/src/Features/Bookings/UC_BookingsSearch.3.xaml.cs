@@ -11,7 +11,7 @@ namespace FenraLix.Features.Bookings
 	{
 
 		/// <summary>
-		/// Builds one search-result card for a StudySpaceBooking bound as the item context. The tap
+		/// Builds one search-result card for a RoomBookingRoomModel bound as the item context. The tap
 		/// command is read from BookingsPagex's BindingContext, so that page must be in scope and
 		/// its context must expose SearchResultTapCommand.
 		/// </summary>
