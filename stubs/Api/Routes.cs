@@ -941,7 +941,10 @@ namespace FenraLix.Stubs.Api
             return $"{day} {t.Value.ToString("h:mm tt", Inv)}";
         }
 
-        /// <summary>roombooking/reserve: checks and stores a booking; a refused booking gets an Error header.</summary>
+        /// <summary>
+        /// roombooking/reserve: checks and stores a booking. A booking refused for what it asks answers with no
+        /// booking_id and the reason in errors as "&lt;p&gt;...&lt;/p&gt;"; a call with another user's email is a 403.
+        /// </summary>
         private static object Reserve(ApiState st, Who w, JsonElement b)
         {
             var rb = st.Data.RoomBooking;
@@ -967,42 +970,42 @@ namespace FenraLix.Stubs.Api
                 var room = Room(rb, Str(item, "id"));
                 if (room.IsRestricted)
                 {
-                    throw new Refusal(403, $"{room.Name} is restricted and must be booked through its own page.");
+                    return Refused($"{room.Name} is restricted and must be booked through its own page.");
                 }
 
                 if (!DateTime.TryParse(Str(item, "to"), Inv, DateTimeStyles.None, out var to) || to <= start)
                 {
-                    throw new Refusal(400, "The booking must end after it starts.");
+                    return Refused("The booking must end after it starts.");
                 }
 
                 if (start.Minute % 30 != 0 || to.Minute % 30 != 0 || start.Second != 0 || to.Second != 0)
                 {
-                    throw new Refusal(400, "Bookings start and end on the hour or half-hour.");
+                    return Refused("Bookings start and end on the hour or half-hour.");
                 }
 
                 if ((to - start).TotalMinutes > rb.MaxMinutes)
                 {
-                    throw new Refusal(400, $"A booking can be at most {rb.MaxMinutes} minutes long.");
+                    return Refused($"A booking can be at most {rb.MaxMinutes} minutes long.");
                 }
 
                 if (start < st.Now)
                 {
-                    throw new Refusal(400, "The booking cannot start in the past.");
+                    return Refused("The booking cannot start in the past.");
                 }
 
                 if (start.Date > st.Today.AddDays(rb.DaysAhead))
                 {
-                    throw new Refusal(400, $"Bookings can be made at most {rb.DaysAhead} days ahead.");
+                    return Refused($"Bookings can be made at most {rb.DaysAhead} days ahead.");
                 }
 
                 if (start < ApiState.At(start, rb.OpenFrom) || to > ApiState.At(start, rb.OpenTo))
                 {
-                    throw new Refusal(400, $"Rooms can be booked between {rb.OpenFrom} and {rb.OpenTo}.");
+                    return Refused($"Rooms can be booked between {rb.OpenFrom} and {rb.OpenTo}.");
                 }
 
                 if (!FreeFor(st, room, start, (int)(to - start).TotalMinutes))
                 {
-                    throw new Refusal(409, $"{room.Name} is already booked for part of the selected time.");
+                    return Refused($"{room.Name} is already booked for part of the selected time.");
                 }
 
                 wanted.Add((room, to));
@@ -1011,7 +1014,7 @@ namespace FenraLix.Stubs.Api
             var bookedToday = st.Bookings.Where(x => ApiData.Eq(x.Email, user.Mail) && x.From.Date == start.Date).Sum(x => (x.To - x.From).TotalMinutes);
             if (bookedToday + wanted.Sum(x => (x.to - start).TotalMinutes) > rb.MaxMinutes)
             {
-                throw new Refusal(400, $"A booking limit of {rb.MaxMinutes} minutes per day across all locations applies.");
+                return Refused($"A booking limit of {rb.MaxMinutes} minutes per day across all locations applies.");
             }
 
             var ids = new List<string>();
@@ -1028,6 +1031,8 @@ namespace FenraLix.Stubs.Api
 
             return new { booking_id = string.Join(",", ids), errors = (string)null };
         }
+
+        private static object Refused(string reason) => new { booking_id = (string)null, errors = $"<p>{reason}</p>" };
 
         // ---------- a tiny PDF for the campus access maps ----------
 

@@ -105,6 +105,10 @@ namespace FenraLix.Tests
 
             slots.SelectItem(book.TimeSlots[0]);
             slots.SelectItem(book.TimeSlots[1]);
+            session.FrontPage.ToolbarItems.Single(t => t.Text == "Clear All").Command.Execute(null);
+            await NothingPickedWhenBooked(session, book);
+            slots.SelectItem(book.TimeSlots[0]);
+            slots.SelectItem(book.TimeSlots[1]);
             session.Console.Answer("");
             session.FrontPage.ToolbarItems.Single(t => t.Text == "Book").Command.Execute(null);
 
@@ -127,11 +131,14 @@ namespace FenraLix.Tests
 
             var answers = 0;
             book.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(book.TimeSlots)) Interlocked.Increment(ref answers); };
+            slots.SelectItem(book.TimeSlots[0]);
             for (var day = 1; day <= 7; day++)
             {
                 Tap(right);
                 // An arrow asks for the day twice (the SelectedDate setter and the command itself): both answers come.
                 await AppSession.Eventually(() => answers == 2 * day);
+                if (day == 1)
+                    await NothingPickedWhenBooked(session, book);
             }
             Assert.Equal(today.AddDays(7), book.TimeSlots[0].CellStartDateTime.Date);
             Assert.Equal(today.AddDays(7).ToString("dd MMM yyyy"), book.StrSelectedDate);
@@ -149,7 +156,7 @@ namespace FenraLix.Tests
         }
 
         [Fact]
-        public async Task ABookingTheServerRefusesLeavesThePageOpen()
+        public async Task ABookingTheServerRefusesShowsItsReasonAndLeavesThePageOpen()
         {
             await using var session = await AppSession.SignedIn("jones02b");
             var today = AdelaideDayFromSevenAm(session);
@@ -160,9 +167,23 @@ namespace FenraLix.Tests
             session.Console.Answer("");
             session.FrontPage.ToolbarItems.Single(t => t.Text == "Book").Command.Execute(null);
 
-            await AppSession.Eventually(() => session.Console.Output.Contains("An error occured while attempting to book room"));
+            await AppSession.Eventually(() => session.Console.Output.Contains("City Library Study Room 1 is already booked for part of the selected time."));
             Assert.Same(book, await session.Front<BookingsBookPageModel>());
             Assert.DoesNotContain(session.Api.State.Bookings, b => b.Email == Mail && b.RoomId == "5001");
+        }
+
+        [Fact]
+        public async Task TheBookingsTabRenewsARefusedTokenAndShowsTheRooms()
+        {
+            await using var session = await AppSession.SignedIn("jones02b");
+            var home = await session.Front<HomePageModel>();
+            await AppSession.Eventually(() => home.Button1 != null && !home.IsBusy);
+            session.Api.State.TokensValidAfter = DateTimeOffset.UtcNow;
+
+            var bookings = await session.SelectTab<BookingsPageModel>();
+
+            await Shown(bookings, Views<UC_BookingsSearch>(session.FrontPage).Single());
+            Assert.False(bookings.ShowSearchFormError);
         }
 
         [Fact]
@@ -198,6 +219,17 @@ namespace FenraLix.Tests
             var today = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById("Australia/Adelaide")).Date;
             session.Api.State.Clock = () => today.AddHours(7);
             return today;
+        }
+
+        /// <summary>Taps Book with no slot picked: the page asks for one and books nothing.</summary>
+        private static async Task NothingPickedWhenBooked(AppSession session, BookingsBookPageModel book)
+        {
+            await AppSession.Eventually(() => !book.IsBusy);
+            Assert.Empty(book.SelectedTimeCells);
+            var asked = session.Console.Output.Split("Please ensure at least 1 available timeslot is selected").Length;
+            session.Console.Answer("");
+            session.FrontPage.ToolbarItems.Single(t => t.Text == "Book").Command.Execute(null);
+            await AppSession.Eventually(() => session.Console.Output.Split("Please ensure at least 1 available timeslot is selected").Length > asked && !book.IsBusy);
         }
 
         /// <summary>A booking of the room for an hour from the given time, made outside the app.</summary>

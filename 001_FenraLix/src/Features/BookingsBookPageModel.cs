@@ -550,6 +550,8 @@ namespace FenraLix.Features
             GetRoomAvailability(SelectedDate.ToString("yyyy-MM-dd-hh-mm-tt"));
         });
 
+        public Command ClearAllCommand => new Command(() => SelectedTimeCells.Clear());
+
         private async Task GetRoomBookingSettings()
         {
             try

@@ -91,14 +91,14 @@ namespace FenraLix.Core.Factory
                 if (response.Headers.Any(x => x.Name == "Error"))
                 {
                     var errorMsg = response.Headers.Where(x => x.Name == "Error")?.FirstOrDefault()?.Value;
-                    throw new AppHttpException($"Error: {errorMsg}", new Exception()) { StatusCode = response.StatusCode };
+                    throw new AppHttpException($"Error: {errorMsg}", new Exception()) { StatusCode = response.StatusCode, HttpHeaderList = response.Headers };
                 }
 
                 // Any status other than 200, including 204 No Content, is treated as a failure
                 // here, unlike the resilient path.
                 if (response.StatusCode != HttpStatusCode.OK)
                     throw new AppHttpException(
-                        $"Error in processing url: /{_request.Resource}", new Exception(response.ErrorMessage)) { StatusCode = response.StatusCode };
+                        $"Error in processing url: /{_request.Resource}", new Exception(response.ErrorMessage)) { StatusCode = response.StatusCode, HttpHeaderList = response.Headers };
 
                 return response.Data;
             }

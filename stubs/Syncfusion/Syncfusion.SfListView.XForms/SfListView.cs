@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Input;
 using Syncfusion.DataSource.Extensions;
 using Syncfusion.StandIn;
@@ -20,6 +21,7 @@ namespace Syncfusion.ListView.XForms
     /// ItemsSource is the DataSource's Source; the views are made again when the collection, the templates,
     /// the DataSource or (with a SelectedItemTemplate) the selection change. ItemSpacing, ItemSize,
     /// GroupHeaderSize, AutoFitMode and LayoutManager are kept for the platform; the children are stacked.
+    /// A new ItemsSource drops from SelectedItems the items it does not hold.
     /// </summary>
     public class SfListView : StackLayout
     {
@@ -264,6 +266,18 @@ namespace Syncfusion.ListView.XForms
             if (DataSource != null)
             {
                 DataSource.Source = ItemsSource;
+            }
+            // Selected items that are not rows of the new source leave the selection, in place.
+            var selected = SelectedItems;
+            var rows = ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            var gone = selected?.Where(item => !rows.Contains(item)).ToList() ?? new List<object>();
+            foreach (var item in gone)
+            {
+                selected.Remove(item);
+            }
+            if (gone.Count > 0)
+            {
+                SelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs());
             }
         }
 
