@@ -121,6 +121,14 @@ namespace FenraLix.Tests
         public async Task CourseRecordingsAreGroupedByClassAndATappedOneOpensInTheBrowser()
         {
             await using var session = await AppSession.SignedIn("smith01a");
+            lock (session.Api.State)
+            {
+                // Week 2 on the first of last month, Week 1 a week before it: the day-of-month text alone would put Week 1 first.
+                var today = session.Api.State.Today;
+                var week2 = (new DateTime(today.Year, today.Month, 1).AddMonths(-1) - today).Days;
+                session.Api.State.Data.Recordings.Single(x => x.SessionName == "Week 2 Lecture: Relationships").DayOffset = week2;
+                session.Api.State.Data.Recordings.Single(x => x.SessionName == "Week 1 Lecture: Entities").DayOffset = week2 - 7;
+            }
             var courses = await FromMore<CoursesPageModel>(session, "CO");
             var popup = await OpenPopup(session, courses, "Database Design Concepts");
             ButtonOf(popup, "Recordings").SendClicked();
@@ -129,6 +137,8 @@ namespace FenraLix.Tests
             await AppSession.Eventually(() => recordings.RecordingTapCommand);
             var list = ListOf(session, recordings.Recordings);
             Assert.Equal(new[] { "Class: 23001 - CWE (Workshop)", "Media" }, list.DataSource.Groups.Select(g => (string)g.Key));
+            list.TapItem(list.DataSource.Groups[0]);
+            Assert.Equal(new[] { "Week 2 Lecture: Relationships", "Week 1 Lecture: Entities" }, list.DataSource.DisplayItems.OfType<RecordingModel>().Select(x => x.SessionName));
 
             list.TapItem(recordings.Recordings.Single(x => x.SessionName == "Normalisation walkthrough"));
 
