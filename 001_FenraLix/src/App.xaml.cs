@@ -70,9 +70,9 @@ namespace FenraLix
             logoutNavigationPage.BarBackgroundColor = Color.FromHex("#0052A0");
             logoutNavigationPage.BarTextColor = Color.White;
 
-            // The bare logout page becomes MainPage, not the container built above, so this page
-            // shows no navigation bar.
-            this.MainPage = logoutPage;
+            // The navigation container built above becomes MainPage, so this page
+            // shows a navigation bar.
+            this.MainPage = logoutNavigationPage;
 
         }
         #endregion Public Methods
