@@ -63,9 +63,8 @@ namespace FenraLix.Extensions
         void Bindable_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
             if (Command == null) return;
-            // Converter is not null-checked; a Command bound without a Converter throws here on
-            // tap.
-            var parameter = Converter.Convert(e, typeof(object), null, null);
+            // With no Converter set, the event args are passed to the Command as they are.
+            var parameter = Converter == null ? e : Converter.Convert(e, typeof(object), null, null);
             if (Command.CanExecute(parameter))
             {
                 Command.Execute(parameter);

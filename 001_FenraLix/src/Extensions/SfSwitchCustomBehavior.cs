@@ -61,8 +61,8 @@ namespace FenraLix.Extensions
         void Bindable_StateChanging(object sender, SwitchStateChangingEventArgs e)
         {
             if (Command == null) return;
-            // As with the list behavior, a null Converter throws here when Command is set.
-            var parameter = Converter.Convert(e, typeof(object), null, null);
+            // With no Converter set, the event args are passed to the Command as they are.
+            var parameter = Converter == null ? e : Converter.Convert(e, typeof(object), null, null);
             if (Command.CanExecute(parameter))
             {
                 Command.Execute(parameter);
