@@ -38,9 +38,8 @@ namespace FenraLix.Features.Biometrics
         private bool _isBioEnabled;
         public bool IsBioEnabled
         {
-			// Reads device storage on every get and also refreshes _isBioEnabled, so the binding
-			// always shows the saved choice.
-			get => GetBioEnabled().Result;
+			// Returns the current choice; ViewIsAppearing loads the saved one from device storage.
+			get => _isBioEnabled;
 			set
             {
                 // An unchanged value raises nothing, so the same state is not submitted twice.
@@ -147,9 +146,12 @@ namespace FenraLix.Features.Biometrics
         protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
-            // Sets the backing field without raising PropertyChanged, so appearing never triggers
-            // a submit to the server.
+            // Sets the backing field and notifies the binding with the submit handler detached,
+            // so appearing never triggers a submit to the server.
             _isBioEnabled = await SecureStorage.GetAsync("enablebiometrics") == "Y";
+            PropertyChanged -= BiometricsSettingsPageModel_PropertyChanged;
+            RaisePropertyChanged(nameof(IsBioEnabled));
+            PropertyChanged += BiometricsSettingsPageModel_PropertyChanged;
         }
     
     }
