@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using FenraLix.Features;
@@ -153,6 +154,22 @@ namespace FenraLix.Tests
                 slots.SelectItem(slot);
             Assert.Contains("Max booking duration reached", session.Console.Output);
             Assert.Equal(book.TimeSlots.Take(4), book.SelectedTimeCells.Cast<RoomBookingTimeSlotModel>().OrderBy(s => s.CellStartDateTime));
+        }
+
+        [Fact]
+        public async Task WithNoMaximumSetTheFourHoursTheNoteStatesCanBePicked()
+        {
+            await using var session = await AppSession.SignedIn("jones02b");
+            AdelaideDayFromSevenAm(session);
+            lock (session.Api.State)
+                session.Api.State.Data.RoomBooking.Settings = JsonDocument.Parse("{\"NumberDaysInFutureAllowed\": 7, \"Default_MaxBookingMinutes\": 0}").RootElement;
+            var (book, slots) = await OpenRoom(session, "City Library Study Room 1");
+            Assert.Equal("*A booking limit of 4 hours per day across all locations is currently enforced.", book.MaxDurationNote);
+
+            slots.SelectItem(book.TimeSlots[0]);
+            slots.SelectItem(book.TimeSlots[1]);
+            Assert.DoesNotContain("Max booking duration reached", session.Console.Output);
+            Assert.Equal(book.TimeSlots.Take(2), book.SelectedTimeCells.Cast<RoomBookingTimeSlotModel>().OrderBy(s => s.CellStartDateTime));
         }
 
         [Fact]

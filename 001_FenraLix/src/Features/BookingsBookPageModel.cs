@@ -461,11 +461,12 @@ namespace FenraLix.Features
             try
             {
                 var passedObject = initData as RoomBookingSearchSelectModel;
-                // A missing space ID or signed-in user closes the page. Execution still continues
-                // to the assignment below.
+                // A missing space ID or signed-in user closes the page and skips the assignment
+                // below.
                 if ((passedObject == null) || (string.IsNullOrEmpty(passedObject.SpaceId)) || (GlobalInitData.LoggedInUser == null))
                 {
                     await CoreMethods.PopPageModel(false, false);
+                    return;
                 }
 
                 PassedData = passedObject;
@@ -566,9 +567,9 @@ namespace FenraLix.Features
                     // NumberDaysInFutureAllowed of zero or less falls back to a 7-day window
                     // counted from MinDate.
                     MaxDate = MinDate.AddDays(model.NumberDaysInFutureAllowed > 0 ? model.NumberDaysInFutureAllowed : 7);
-                    // MaxBookingMinutes keeps the raw setting. Only the note below substitutes 240
-                    // when the setting is not positive.
-                    MaxBookingMinutes = model.DefaultMaxBookingMinutes;
+                    // MaxBookingMinutes and the note below both substitute 240 when the setting
+                    // is not positive.
+                    MaxBookingMinutes = model.DefaultMaxBookingMinutes > 0 ? model.DefaultMaxBookingMinutes : 240;
                     TimeSpan t = TimeSpan.FromMinutes(model.DefaultMaxBookingMinutes > 0 ? model.DefaultMaxBookingMinutes : 240);
                     // Whole hours print alone and others print as h:mm. For example, 240 gives "4"
                     // and 90 gives "1:30".
@@ -595,14 +596,15 @@ namespace FenraLix.Features
                         bool tokenHandled = await _tokenExpiryHandlingService
                             .HandleChallengeFromWebApi(httpEx.HttpHeaderList,
                                                        this, actionSucceeded);
-                        // If the token is not handled, the exception is swallowed and the settings
-                        // keep their defaults: 7 days ahead and no duration note.
+                        // If the token is not handled, an alert is shown and the settings keep
+                        // their defaults: 7 days ahead and no duration note.
                         if (tokenHandled)
                         {
                             return;
                         }
                     }
                 }
+                await Acr.UserDialogs.UserDialogs.Instance.AlertAsync("Error occured retrieving booking settings", null, "OK");
             }
         }
 

@@ -195,12 +195,12 @@ namespace FenraLix.Features
         {
             base.ViewIsAppearing(sender, e);
             
-            // A missing campus pops the page, but execution still continues to GetRooms, which
-            // reads SelectedCampus.Code.
+            // A missing campus pops the page and skips GetRooms, which reads SelectedCampus.Code.
             if (SelectedCampus == null)
             {
                 // Navigate back to the previous page if no campus was selected
                 await CoreMethods.PopPageModel(false);
+                return;
             }
 
 

@@ -252,6 +252,7 @@ namespace FenraLix.Features
             if (this.SelectedPool == null)
             {
                 await this.CoreMethods.PopPageModel(false, false);
+                return;
             }
 
             // Runs on every appearance, including when the page comes back from the back stack, so
