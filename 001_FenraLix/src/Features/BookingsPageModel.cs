@@ -821,7 +821,7 @@ namespace FenraLix.Features
             }
             else
             {
-                if (advSearchParams.AllowedSearchRooms != null && advSearchParams.AllowedSearchRooms.Count > 0)
+                if (advSearchParams != null && advSearchParams.AllowedSearchRooms != null && advSearchParams.AllowedSearchRooms.Count > 0)
                 {
                     //the selected room is not kept otherwise
                     RoomBookingRoomModel tempSelectedRoom = AdvSearchSelectedRoom;
