@@ -119,9 +119,9 @@ namespace FenraLix.Features
 					// different start day gets its own cache entry.
 					var key = string.Format("{0}_{1}_{2}_{3}", "calendar_items", userId, date, last);
 
-					// ConfigureAwait(false) means the property setters below can run off the UI
-					// thread.
-					var allEvents = await _cacheHelper.GetCalendarItems(key, userId, date.Date.ToString("ddMMyyyy"), last.Date.ToString("ddMMyyyy"), refresh).ConfigureAwait(false);
+					// The await resumes on the captured context, so the property setters below run
+					// on the UI thread.
+					var allEvents = await _cacheHelper.GetCalendarItems(key, userId, date.Date.ToString("ddMMyyyy"), last.Date.ToString("ddMMyyyy"), refresh);
 					CalendarEventCollection MonthEventsCollection = new CalendarEventCollection();
 					if (allEvents != null && allEvents.Count > 0)
 					{
@@ -137,9 +137,10 @@ namespace FenraLix.Features
 								});
 						}
 					}
-					// MonthEvents is replaced only when a user id is present; without one the old
-					// events stay on screen.
-					MonthEvents = MonthEventsCollection;
+					// MonthEvents is replaced only when a user id is present and the loaded month is
+					// still the one showing; otherwise the old events stay on screen.
+					if (_month == CurrentDateSelected.Month && _year == CurrentDateSelected.Year)
+						MonthEvents = MonthEventsCollection;
 				}
 			}
 			catch (Exception ex)
@@ -164,8 +165,8 @@ namespace FenraLix.Features
 		{
 			// Run this first to ensure that there is no noticeable lag while we are switching months
 			CurrentDateSelected = args.CurrentValue;
-			// No busy check here, so a quick month switch can leave two loads running, and
-			// whichever finishes last sets MonthEvents.
+			// No busy check here, so a quick month switch can leave two loads running; only the
+			// load for the month now showing sets MonthEvents.
 			await GetSchedule(args.CurrentValue);
 		}
 
