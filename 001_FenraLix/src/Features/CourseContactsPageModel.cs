@@ -294,8 +294,8 @@ namespace FenraLix.Features
           if (!string.IsNullOrEmpty(result) && !result.Equals("Cancel"))
             ContactActions.MakePhoneCall(result);
         }
-        else
-          ContactActions.MakePhoneCall(contact.Locations[0].Phone);
+        else if (phone.Count == 1)
+          ContactActions.MakePhoneCall(phone[0]);
       }
     }
     #endregion
