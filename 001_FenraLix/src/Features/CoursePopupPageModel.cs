@@ -109,10 +109,10 @@ namespace FenraLix.Features
         }
 
         /// <summary>
-        /// Throws when CourseInitData or its SelectedCourse is null, unlike the command bodies,
-        /// which check for null first.
+        /// Returns false when CourseInitData or its SelectedCourse is null, as the command bodies
+        /// also check for null first.
         /// </summary>
-        public bool CanMoodleButtonCommandExecute() => CourseInitData.SelectedCourse.MoodleCourseUrlAvail;
+        public bool CanMoodleButtonCommandExecute() => CourseInitData?.SelectedCourse?.MoodleCourseUrlAvail == true;
 
 
         public Command RecordingsButtonCommand
@@ -128,7 +128,7 @@ namespace FenraLix.Features
                 CanRecordingsButtonCommandExecute); }
         }
 
-        public bool CanRecordingsButtonCommandExecute() => CourseInitData.SelectedCourse.RecordingsAvail;
+        public bool CanRecordingsButtonCommandExecute() => CourseInitData?.SelectedCourse?.RecordingsAvail == true;
 
 
         public Command EReadingsButtonCommand
@@ -144,7 +144,7 @@ namespace FenraLix.Features
                 CanEReadingsButtonCommandExecute); }
         }
         
-        public bool CanEReadingsButtonCommandExecute() => CourseInitData.SelectedCourse.EReadingsUrlAvail;
+        public bool CanEReadingsButtonCommandExecute() => CourseInitData?.SelectedCourse?.EReadingsUrlAvail == true;
 
 
         public Command COButtonCommand
@@ -163,7 +163,7 @@ namespace FenraLix.Features
             }
         }
 
-        public bool CanCOButtonCommandExecute() => CourseInitData.SelectedCourse.CourseOutlineUrlAvail;
+        public bool CanCOButtonCommandExecute() => CourseInitData?.SelectedCourse?.CourseOutlineUrlAvail == true;
 
 
         /// <summary>
@@ -203,6 +203,6 @@ namespace FenraLix.Features
             }
         }
 
-        public bool CanMCEButtonCommandExecute() => CourseInitData.SelectedCourse.MCEUrlAvail;
+        public bool CanMCEButtonCommandExecute() => CourseInitData?.SelectedCourse?.MCEUrlAvail == true;
     }
 }
