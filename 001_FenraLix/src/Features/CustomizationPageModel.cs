@@ -318,11 +318,11 @@ namespace FenraLix.Features
                                 if (appPage.Id == "XX")
                                     continue;
 
-                                // An id in cb with no match in availButtons adds null to the
-                                // selection, so the list can hold null entries.
-                                selButtonsObjects.Add(
-                                        (availButtons.FirstOrDefault(x => x.Id == appPage.Id))
-                                    );
+                                // An id in cb with no match in availButtons is skipped, so the
+                                // selection holds only offered buttons.
+                                var matchedButton = availButtons.FirstOrDefault(x => x.Id == appPage.Id);
+                                if (matchedButton != null)
+                                    selButtonsObjects.Add(matchedButton);
                             }
 
                             // Because XX fillers are skipped, this list can hold fewer than three
