@@ -1036,8 +1036,18 @@ namespace FenraLix.Features
                         var refresh = (obj is bool) ? (bool)obj : true;
                         if (refresh)
                             ResetData();
-                        await LoadData(refresh);
-                        IsBusy = false;
+                        try
+                        {
+                            await LoadData(refresh);
+                        }
+                        catch (Exception)
+                        {
+                            // Each load sets its own state; a failure must not stop later loads.
+                        }
+                        finally
+                        {
+                            IsBusy = false;
+                        }
                     }
                 });
             }
@@ -1116,8 +1126,7 @@ namespace FenraLix.Features
                 tasks.Add(GetAllUpcomingClasses(refresh));
             }
 
-            tasks.Add(GetAllUpcomingAssessments(refresh));
-            tasks.Add(CheckForLocalNotifications());
+            tasks.Add(LoadAssessmentsAndReminders(refresh));
 
             tasks.Add(GetServiceStatus(refresh));
 
@@ -1144,6 +1153,12 @@ namespace FenraLix.Features
 
             // wait for all tasks to complete
             await Task.WhenAll(tasks).ConfigureAwait(false);
+        }
+
+        private async Task LoadAssessmentsAndReminders(bool refresh)
+        {
+            await GetAllUpcomingAssessments(refresh);
+            await CheckForLocalNotifications();
         }
 
         public async Task CheckForLocalNotifications()
