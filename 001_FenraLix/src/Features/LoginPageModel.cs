@@ -713,7 +713,7 @@ namespace FenraLix.Features
                             CoreMethods.RemoveFromNavigation();
                         }
 
-                        else
+                        else if (userType.UserType != "STUDENT")
                         {
                             SetError(
                                 "This application has been designed for Students. Please login with a valid BralaLio Student account.");
