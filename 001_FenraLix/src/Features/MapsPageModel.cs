@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Threading.Tasks;
 using AutoMapper;
@@ -265,7 +266,7 @@ namespace FenraLix.Features
                     string[] gpsSplit = CampusSecurityData.GPSCoords.Split(',');
                     // First part becomes X and second part Y, matching how
                     // InitialiseLocationMarker treats X as latitude and Y as longitude.
-                    Point gpsCoords = new Point(Convert.ToDouble(gpsSplit[0]), Convert.ToDouble(gpsSplit[1]));
+                    Point gpsCoords = new Point(Convert.ToDouble(gpsSplit[0], CultureInfo.InvariantCulture), Convert.ToDouble(gpsSplit[1], CultureInfo.InvariantCulture));
                     InitialiseLocationMarker(gpsCoords, CampusSecurityData.LocationLine1);
                     IsMapVisible = true;
                 }
@@ -315,11 +316,11 @@ namespace FenraLix.Features
         private void InitialiseLocationMarker(Point markerPoint, string markerDescription)
         {
             // Point X is treated as latitude and Y as longitude; the marker takes them as strings
-            // produced with the current culture.
+            // produced with the invariant culture.
             MapMarker = new MapMarker
             {
-                Latitude = markerPoint.X.ToString(),
-                Longitude = markerPoint.Y.ToString(),
+                Latitude = markerPoint.X.ToString(CultureInfo.InvariantCulture),
+                Longitude = markerPoint.Y.ToString(CultureInfo.InvariantCulture),
                 Label = markerDescription
             };
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using Syncfusion.Drawing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -42,7 +43,7 @@ namespace FenraLix.Features.Maps
                 var layer = new Syncfusion.SfMaps.XForms.ImageryLayer
                 {
                     DistanceType = Syncfusion.SfMaps.XForms.DistanceType.StatueMile,
-                    GeoCoordinates = new Point(Convert.ToDouble(marker.Latitude), Convert.ToDouble(marker.Longitude)),
+                    GeoCoordinates = new Point(Convert.ToDouble(marker.Latitude, CultureInfo.InvariantCulture), Convert.ToDouble(marker.Longitude, CultureInfo.InvariantCulture)),
                     Radius = 0.25,
                     ResetOnDoubleTap = false,
                     Markers = new ObservableCollection<Syncfusion.SfMaps.XForms.MapMarker> { marker },
