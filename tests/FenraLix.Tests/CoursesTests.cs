@@ -13,6 +13,7 @@ using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfCalendar.XForms;
 using Syncfusion.SfPdfViewer.XForms;
+using Syncfusion.SfPullToRefresh.XForms;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xunit;
@@ -292,6 +293,12 @@ namespace FenraLix.Tests
             var head = new byte[5];
             await stream.ReadExactlyAsync(head, 0, 5);
             Assert.Equal("%PDF-", System.Text.Encoding.ASCII.GetString(head));
+
+            // The server no longer has the map: a pull to refresh shows the error, not the 404's body.
+            lock (session.Api.State)
+                session.Api.State.Data.Locations.Single(l => l.Name == "City" && l.HasAccessMap).HasAccessMap = false;
+            All(session.FrontPage).OfType<SfPullToRefresh>().Single().StartRefreshing();
+            await AppSession.Eventually(() => Shown(session.FrontPage).Contains("An error occured obtaining map PDF file"));
         }
     }
 }

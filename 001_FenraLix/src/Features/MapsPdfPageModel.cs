@@ -146,7 +146,6 @@ namespace FenraLix.Features
                     // is set later through property change notification.
                     SetStreamAsync();
                 }
-                IsBusy = false;
             }
             else
             {
@@ -162,7 +161,9 @@ namespace FenraLix.Features
 
         private async void SetStreamAsync()
         {
+            IsBusy = true;
             PdfDocumentStream = await GetPdfStream();
+            IsBusy = false;
         }
 
         private async Task<Stream> GetPdfStream()
@@ -175,16 +176,18 @@ namespace FenraLix.Features
                 HttpClient httpClient = new HttpClient();
                 HttpResponseMessage response = await httpClient.GetAsync(Location.Url);
 
-                // Only a 302 status triggers a second request, and only one. Any other status,
-                // including other redirect codes or errors, falls through and its body is returned
-                // as the PDF stream.
+                // Only a 302 status triggers a second request, and only one. Any other status
+                // falls through; a non-success status, including other redirect codes, shows the
+                // error message instead of returning a stream.
                 if (response.StatusCode == HttpStatusCode.Found)
                 {
                     // AbsoluteUri throws for a relative Location header and the header may be
                     // absent; either failure lands in the catch below and shows the error message.
                     HttpResponseMessage response1 = await httpClient.GetAsync(response.Headers.Location.AbsoluteUri);
+                    response1.EnsureSuccessStatusCode();
                     return await response1.Content.ReadAsStreamAsync();
                 }
+                response.EnsureSuccessStatusCode();
                 return await response.Content.ReadAsStreamAsync();
             }
             catch (Exception)
@@ -201,7 +204,9 @@ namespace FenraLix.Features
             if (IsBusy)
                 return;
 
+            IsBusy = true;
             PdfDocumentStream = await GetPdfStream();
+            IsBusy = false;
         }
     }
 }
