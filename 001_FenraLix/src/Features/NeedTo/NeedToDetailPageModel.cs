@@ -255,15 +255,15 @@ namespace FenraLix.Features.NeedTo
             ShowNoDataMsgNTD = !WeekNTDList.Any();
         }
 
-        private void Student_PropertyChanged_Do(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private async void Student_PropertyChanged_Do(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Only the "IsCompleteEvent" notification saves completion; other property changes on
             // the Student are ignored.
             if (e.PropertyName == "IsCompleteEvent")
             {
-                // Blocks on the async secure-storage read so the save below runs with the user
+                // Awaits the async secure-storage read so the save below runs with the user
                 // name already known.
-                var userName = GetUserName().ConfigureAwait(true).GetAwaiter().GetResult();
+                var userName = await GetUserName();
                 if (sender is WeekStudent item)
                 {
                     // Saves the completion for the current user id with the name from GetUserName,
@@ -273,11 +273,11 @@ namespace FenraLix.Features.NeedTo
                 }
             }
         }
-        private void Student_PropertyChanged_Know(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private async void Student_PropertyChanged_Know(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "IsCompleteEvent")
             {
-                var userName = GetUserName().ConfigureAwait(true).GetAwaiter().GetResult();
+                var userName = await GetUserName();
                 if (sender is WeekStudent item)
                 {
                     _needToWeeksRepo.UpdateNeedToKnow(_studentId, userName, item.IsComplete, item.NeedToKnowItemId.ToString());
