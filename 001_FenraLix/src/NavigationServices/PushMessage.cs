@@ -32,8 +32,9 @@ namespace FenraLix.NavigationServices
         {
             var messages = await _cacheHelper.GetPushInboxMessages(_key);
 
-            // The inbox is replaced only after the await, so messages added before the load
-            // completes are lost.
+            // The inbox is replaced only after the await; messages added before the load
+            // completes are moved in after the cached ones.
+            var pendingInbox = InboxMessages;
             InboxMessages = CreateLazyInbox();
 
             // Index holds the saved position, so ordering by it restores queue order; a null
@@ -41,6 +42,14 @@ namespace FenraLix.NavigationServices
             foreach (var message in messages?.OrderBy(x => x.Index) ?? Enumerable.Empty<PushMessage>())
             {
                 InboxMessages.Value.Enqueue(message);
+            }
+
+            if (pendingInbox?.IsValueCreated ?? false)
+            {
+                foreach (var message in pendingInbox.Value)
+                {
+                    InboxMessages.Value.Enqueue(message);
+                }
             }
         }
 
@@ -51,7 +60,7 @@ namespace FenraLix.NavigationServices
 
         private void PurgeInbox()
         {
-            InboxMessages.Value.Clear();
+            InboxMessages?.Value.Clear();
             InboxMessages = null;
         }
 
@@ -103,8 +112,7 @@ namespace FenraLix.NavigationServices
 
         public void Reset()
         {
-            // Throws NullReferenceException if the inbox is already null, for example after a
-            // save.
+            // Also safe when the inbox is already null, for example after a save.
             PurgeInbox();
         }
     }
