@@ -79,7 +79,7 @@ namespace FenraLix.Persistence
             {
                 var realmConfiguration = GetRealmConfiguration();
 
-                if (instance != null && !instance.IsClosed && realmConfiguration != null)
+                if (instance != null && instance.IsClosed && realmConfiguration != null)
                 {
                     Realm.DeleteRealm(realmConfiguration);
                 }
@@ -144,8 +144,8 @@ namespace FenraLix.Persistence
         {
             var dataItem = GetValue(key);
 
-            // Throws NullReferenceException when the key is absent, because GetValue returns null.
-            return dataItem.GetDeserialied<T>();
+            // Returns null when the key is absent, because GetValue returns null.
+            return dataItem?.GetDeserialied<T>();
         }
 
         /// <summary>
