@@ -99,7 +99,7 @@ namespace FenraLix.SharedServices
                 {
                     adLocal = TimeZoneInfo.FindSystemTimeZoneById("Cen. Australia Standard Time");
                 }
-                DateTime modDate = TimeZoneInfo.ConvertTime(dateOnly, adLocal);
+                DateTime modDate = DateTime.SpecifyKind(dateOnly, DateTimeKind.Unspecified);
 
 
                 // ClassStartTime must not be null, or .Value throws and stops the loop before the
@@ -112,12 +112,12 @@ namespace FenraLix.SharedServices
 
 
 
-                DateTime universalTimeClassDT = TimeZoneInfo.ConvertTimeToUtc(fulllDate);
+                DateTime universalTimeClassDT = TimeZoneInfo.ConvertTimeToUtc(fulllDate, adLocal);
 
                 DateTime universalTimeNowDT = TimeZoneInfo.ConvertTimeToUtc(DateTime.Now);
 
 
-                TimeSpan diff = (universalTimeClassDT - universalTimeNowDT);
+                TimeSpan diff = timerVal == 1 ? (universalTimeClassDT - universalTimeNowDT) : TimeSpan.FromSeconds(-timerVal);
                 // Countdown text, for example 30 hours gives "1 days", 3.4 hours gives "3 hrs" and
                 // 50 seconds gives "50 secs". A class already in the past gives negative seconds.
                 var hours = diff.TotalDays >= 1
