@@ -42,9 +42,12 @@ namespace FenraLix.Droid.CustomRenderers
             MessagingCenter.Subscribe<Features.CourseRecordingPageModel>(this, "HideTabNav", (sender) =>
             {
                 var layoutParams = _bottomMenuView.LayoutParameters;
-                // The current height is saved so that ShowTabNav can put it back. Hiding twice
-                // saves 0 as the height to restore.
-                _originalTabNavHeight = layoutParams.Height;
+                // The current height is saved so that ShowTabNav can put it back. Hiding again
+                // while hidden keeps the height saved before.
+                if (_originalTabNavHeight == null || layoutParams.Height != 0)
+                {
+                    _originalTabNavHeight = layoutParams.Height;
+                }
                 layoutParams.Height = 0;
                 _bottomMenuView.LayoutParameters = layoutParams;
 

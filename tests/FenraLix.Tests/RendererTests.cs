@@ -82,6 +82,8 @@ namespace FenraLix.Tests
             bool FullScreen() => Activity.Window.Attributes.Flags.HasFlag(WindowManagerFlags.Fullscreen);
 
             MessagingCenter.Send(recording, "HideTabNav");
+            // Landscape, then landscape the other way round: hidden twice before shown again.
+            MessagingCenter.Send(recording, "HideTabNav");
             Assert.Equal((0, true), (bar.LayoutParameters.Height, FullScreen()));
             MessagingCenter.Send(recording, "ShowTabNav");
             Assert.Equal((ViewGroup.LayoutParams.WrapContent, false), (bar.LayoutParameters.Height, FullScreen()));
