@@ -252,12 +252,9 @@ namespace FenraLix.Core.Factory
                     case HttpStatusCode.NoContent:
                         break;
                     case HttpStatusCode.Forbidden:
-                        // A preset AppException on the strategy is reused and rethrown, so its
-                        // message is overwritten per status and shared across calls.
-                        if (conStrategy.AppException != null)
-                            conStrategy.AppException.ExceptionMessage = StaticMessages.ForbiddenError;
-
-                        throw conStrategy.AppException ?? new AppHttpException("You are not authorized to view this data.", new Exception(StaticMessages.ForbiddenError))
+                        // A 403 is not retried, so a preset AppException on the strategy comes
+                        // from an earlier call and is not reused.
+                        throw new AppHttpException("You are not authorized to view this data.", new Exception(StaticMessages.ForbiddenError))
                         {
                             StatusCode = finalResult.StatusCode,
                             HttpHeaderList = finalResult.Headers
@@ -272,7 +269,7 @@ namespace FenraLix.Core.Factory
                             HttpHeaderList = finalResult.Headers
                         };
                     default:
-                        throw conStrategy.AppException ?? new AppHttpException($"API error: URL: /{_request.Resource}", new Exception(StaticMessages.ApiErrorOccurred))
+                        throw new AppHttpException($"API error: URL: /{_request.Resource}", new Exception(StaticMessages.ApiErrorOccurred))
                         {
                             StatusCode = finalResult.StatusCode,
                             HttpHeaderList = finalResult.Headers
