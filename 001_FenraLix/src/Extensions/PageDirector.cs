@@ -194,8 +194,8 @@ namespace FenraLix.Extensions
             // The accounts go last: the "off" call above is sent with the signed-in user's token.
             await AppData.RemoveAllAccountsAsync();
 
-            var loginPage = FreshPageModelResolver.ResolvePageModel<LogoutPageModel>(new LogoutPageInitData {LabelMessage = labelMessage, IsBioMetricsFailure = isBioMetricsFailure});
-            var innerPage2 = new FreshNavigationContainer(loginPage, NavigationStacks.LogoutNavigationStack) { BarBackgroundColor = Color.FromHex("#0052A0"), BarTextColor = Color.White };
+            var logoutPage = FreshPageModelResolver.ResolvePageModel<LogoutPageModel>(new LogoutPageInitData {LabelMessage = labelMessage, IsBioMetricsFailure = isBioMetricsFailure});
+            var logoutNavigationPage = new FreshNavigationContainer(logoutPage, NavigationStacks.LogoutNavigationStack) { BarBackgroundColor = Color.FromHex("#0052A0"), BarTextColor = Color.White };
 
 
             // Switches to the logout stack by its name. With a null currentPage no switch happens,

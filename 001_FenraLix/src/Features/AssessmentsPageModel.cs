@@ -279,7 +279,7 @@ namespace FenraLix.Features
             // The previous message is cleared before loading. On success the error text stays
             // empty, and each empty-list branch sets its own message.
             AssessmentsError = "";
-            var xlst = new List<AssessmentDataModel>();
+            var assessmentData = new List<AssessmentDataModel>();
 
             try
             {
@@ -292,8 +292,8 @@ namespace FenraLix.Features
                     {
                         // The cache key contains the user id, so each user's lists are cached
                         // separately. Passing refresh as true goes past the cached copy.
-                        xlst = await _cacheHelper.GetNextAssessments($"next_assessments_{userID}", userID, refresh);
-                        Assessments = Mapper.Map<List<AssessmentModel>>(xlst);
+                        assessmentData = await _cacheHelper.GetNextAssessments($"next_assessments_{userID}", userID, refresh);
+                        Assessments = Mapper.Map<List<AssessmentModel>>(assessmentData);
                         if (Assessments != null && Assessments.Count > 0)
                         {
                             AssessmentsAvail = true;
@@ -306,8 +306,8 @@ namespace FenraLix.Features
                     }
                     else
                     {
-                        xlst = await _cacheHelper.GetPreviousAssessments($"prev_assessments_{userID}", userID, refresh);
-                        PrevAssessments = Mapper.Map<List<AssessmentModel>>(xlst);
+                        assessmentData = await _cacheHelper.GetPreviousAssessments($"prev_assessments_{userID}", userID, refresh);
+                        PrevAssessments = Mapper.Map<List<AssessmentModel>>(assessmentData);
                         if (PrevAssessments != null && PrevAssessments.Count > 0)
                         {
                             // Past assessments are shown newest first: by course year, then term

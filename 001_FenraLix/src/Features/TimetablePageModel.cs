@@ -545,9 +545,9 @@ namespace FenraLix.Features
             // The tap argument is cast straight to Syncfusion's ItemTappedEventArgs, so the
             // command must be bound to an SfListView item tap.
             var itemTapped = (Syncfusion.ListView.XForms.ItemTappedEventArgs)obj;
-            var tClasses = (ClassModel)itemTapped.ItemData;
+            var tappedClass = (ClassModel)itemTapped.ItemData;
 
-            CoreMethods.PushPageModel<MapsPageModel>(tClasses, false, true);
+            CoreMethods.PushPageModel<MapsPageModel>(tappedClass, false, true);
         }
     }
 

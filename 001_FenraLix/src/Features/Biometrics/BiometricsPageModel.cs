@@ -67,9 +67,9 @@ namespace FenraLix.Features.Biometrics
 
         private async Task<bool> GetBioEnabled()
         {
-            var dog = await SecureStorage.GetAsync("enablebiometrics");
+            var storedFlag = await SecureStorage.GetAsync("enablebiometrics");
             // Only "Y" means enabled, so a missing key reads as off.
-            return _isBioEnabled = dog == "Y";
+            return _isBioEnabled = storedFlag == "Y";
         }
 
         private bool _isBioSupported = true;
@@ -85,7 +85,7 @@ namespace FenraLix.Features.Biometrics
 
             // Any IsBioEnabled change that raises PropertyChanged saves the choice and reports it
             // to the server.
-            PropertyChanged += BiometricsSettingsPageModel_PropertyChanged;
+            PropertyChanged += BiometricsPageModel_PropertyChanged;
 
         }
 
@@ -98,7 +98,7 @@ namespace FenraLix.Features.Biometrics
             base.Init(initData);
         }
 
-        async void BiometricsSettingsPageModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        async void BiometricsPageModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "IsBioEnabled")
             {
@@ -149,9 +149,9 @@ namespace FenraLix.Features.Biometrics
             // Sets the backing field and notifies the binding with the submit handler detached,
             // so appearing never triggers a submit to the server.
             _isBioEnabled = await SecureStorage.GetAsync("enablebiometrics") == "Y";
-            PropertyChanged -= BiometricsSettingsPageModel_PropertyChanged;
+            PropertyChanged -= BiometricsPageModel_PropertyChanged;
             RaisePropertyChanged(nameof(IsBioEnabled));
-            PropertyChanged += BiometricsSettingsPageModel_PropertyChanged;
+            PropertyChanged += BiometricsPageModel_PropertyChanged;
         }
     
     }
