@@ -188,9 +188,7 @@ namespace FenraLix.Features
                     // throws and the generic error is shown.
                     var announcementDetailResult = await _cacheHelper.GetAnnouncementDetail($"announcement_detail_{studentId}_{Announcement.AnnounceId}", studentId, Announcement.AnnounceId, refresh);
                 
-                    var announcementDetailModels = announcementDetailResult;
-                
-                    var localAnnouncementDetails = Mapper.Map<List<AnnouncementModel>>(announcementDetailModels);
+                    var localAnnouncementDetails = Mapper.Map<List<AnnouncementModel>>(announcementDetailResult);
 
 
                         // Only the first mapped item is shown. A null or empty result is reported

@@ -709,10 +709,8 @@ namespace FenraLix.Features
             }
         }
 
-        public async void OnSelectionSlotChanging(Syncfusion.ListView.XForms.ItemSelectionChangingEventArgs obj)
+        public async void OnSelectionSlotChanging(Syncfusion.ListView.XForms.ItemSelectionChangingEventArgs eventArgs)
         {
-            var eventArgs = obj;
-
             // Only the first added item is checked. A selection without a RoomBookingTimeSlotModel
             // passes through unchanged.
             if ((eventArgs.AddedItems != null) && (eventArgs.AddedItems.Count > 0) && (eventArgs.AddedItems[0] is RoomBookingTimeSlotModel))

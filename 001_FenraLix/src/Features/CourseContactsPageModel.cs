@@ -206,9 +206,7 @@ namespace FenraLix.Features
           string key = $"course_contacts_{userId}_{Course.CourseId}{Course.TermCode}{Course.OfferTypeCode}";
           // With refresh true the cache helper is asked to reload; the key must match the one the
           // helper stores under.
-          var tmp = await _cacheHelper.GetCourseContacts(key, userId, Course.CourseId, Course.TermCode, Course.OfferTypeCode, refresh);
-
-          courseContacts = tmp;
+          courseContacts = await _cacheHelper.GetCourseContacts(key, userId, Course.CourseId, Course.TermCode, Course.OfferTypeCode, refresh);
 
           this.CourseContacts = Mapper.Map<List<CourseContactModel>>(courseContacts);
 

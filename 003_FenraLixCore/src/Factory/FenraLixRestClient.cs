@@ -289,7 +289,7 @@ namespace FenraLix.Core.Factory
 
                 // Assumes an exp claim exists; if parsing fails expTime stays 0, the epoch, so the
                 // token counts as expiring.
-                var txp = long.TryParse(tokenInString.Claims.Where(x => x.Type == "exp").FirstOrDefault().Value, out long expTime);
+                long.TryParse(tokenInString.Claims.Where(x => x.Type == "exp").FirstOrDefault().Value, out long expTime);
 
                 //using timeoffset as we require total mins instead of just timespan.Minutes
                 DateTimeOffset expiryDateTime = DateTimeOffset.FromUnixTimeSeconds(expTime);

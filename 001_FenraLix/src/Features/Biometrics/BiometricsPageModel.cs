@@ -114,7 +114,7 @@ namespace FenraLix.Features.Biometrics
                 // The device copy is saved before the server call, so it stays saved even when the
                 // server call fails.
                 await SecureStorage.SetAsync("enablebiometrics", _isBioEnabled ? "Y" : "N");
-                var hello = await _biometricsRepository.SubmitBiometricState(_isBioEnabled?"on":"off", username);
+                await _biometricsRepository.SubmitBiometricState(_isBioEnabled?"on":"off", username);
             }
             catch (Exception e)
             {
