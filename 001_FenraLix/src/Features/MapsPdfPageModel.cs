@@ -183,9 +183,9 @@ namespace FenraLix.Features
                 {
                     // AbsoluteUri throws for a relative Location header and the header may be
                     // absent; either failure lands in the catch below and shows the error message.
-                    HttpResponseMessage response1 = await httpClient.GetAsync(response.Headers.Location.AbsoluteUri);
-                    response1.EnsureSuccessStatusCode();
-                    return await response1.Content.ReadAsStreamAsync();
+                    HttpResponseMessage redirectedResponse = await httpClient.GetAsync(response.Headers.Location.AbsoluteUri);
+                    redirectedResponse.EnsureSuccessStatusCode();
+                    return await redirectedResponse.Content.ReadAsStreamAsync();
                 }
                 response.EnsureSuccessStatusCode();
                 return await response.Content.ReadAsStreamAsync();
