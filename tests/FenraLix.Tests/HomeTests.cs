@@ -67,7 +67,11 @@ namespace FenraLix.Tests
         {
             await using var session = await AppSession.SignedIn("jones02b");
             var home = await LoadedHome(session);
-            await AppSession.Eventually(() => home.ClassesAvailable);
+            // The API's clock is set to 07:00 of the coming Monday, so the Monday lecture is next whatever the day.
+            var monday = DateTime.Today.AddDays(7 - ((int)DateTime.Today.DayOfWeek + 6) % 7);
+            session.Api.State.Clock = () => monday.AddHours(7);
+            home.RefreshCommand.Execute(null);
+            await AppSession.Eventually(() => !home.IsBusy && home.ClassesAvailable && home.Classes?.FirstOrDefault()?.ClassDate == monday);
 
             var firstClass = FirstCard(session.FrontPage, home.Classes);
             Assert.Contains("NEXT CLASS", firstClass);
