@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using FenraLix.Features;
@@ -111,6 +112,27 @@ namespace FenraLix.Tests
             session.Api.State.Data.Library.Single(l => l.User == "smith01a").Fees.Clear();
             Find<SfPullToRefresh>(session.FrontPage).Single().StartRefreshing();
             await Shows(session, "No Loan Fees Available");
+            var keys = FreshMvvm.FreshIOC.Container.Resolve<SharedServices.ILocalDbStorage>().GetAllValues().Select(v => v.Key).ToList();
+            Assert.Equal(keys.Distinct(), keys);
+        }
+
+        [Fact]
+        public async Task LibraryFeesReadTheServersDecimalPointInACommaDecimalLocale()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                await using var session = await AppSession.SignedIn("smith01a", onCampus: false);
+                await session.SelectTab<LibraryPageModel>();
+                Tap(session.FrontPage, "Fees");
+                await Shows(session, "Amount:\n2,50 €");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
         }
 
         [Fact]

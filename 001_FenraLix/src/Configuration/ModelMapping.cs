@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using AutoMapper;
 using FenraLix.Model.DTO;
@@ -106,9 +107,8 @@ namespace FenraLix.Configuration
                 {
                     opt.MapFrom<double>((src, dest) =>
                     {
-                        // Double.TryParse uses the current culture, so "1,50" and "1.50" can parse
-                        // differently from one device locale to another.
-                        var converted = Double.TryParse(src.Amount, out double catalogAmount);
+                        // The server writes amounts with a decimal point, whatever the device locale.
+                        var converted = Double.TryParse(src.Amount, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double catalogAmount);
                         return converted ? catalogAmount : 0;
                     });
                 })

@@ -784,11 +784,11 @@ namespace FenraLix.Features
             {
                 ErrorMessage = "";
 
-                // The button label selects the action: Exit closes the main window, Retry repeats
+                // The button label selects the action: Exit ends the app, Retry repeats
                 // the saved login choice, and any other label forces a fresh interactive sign-in.
                 if (BtnText == "Exit")
                 {
-                    Process.GetCurrentProcess().CloseMainWindow();
+                    Process.GetCurrentProcess().Kill();
                 }
                 else if (BtnText == "Retry")
                 {

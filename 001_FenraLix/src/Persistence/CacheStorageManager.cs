@@ -90,8 +90,7 @@ namespace FenraLix.Persistence
                 // back with the same culture.
                 var timestampJson = DateTime.UtcNow.ToString();
 
-                // Data is written before its timestamp; each Add inserts a new row rather than
-                // replacing the old one.
+                // Data is written before its timestamp; each Add rewrites the key's row.
                 _localDbStorage.Add(key, data);
                 _localDbStorage.Add(timestampKey, timestampJson);
             }

@@ -42,10 +42,10 @@ namespace FenraLix.Persistence
             // unencoded data.
             realm.Write(() =>
             {
-                var res = realm.Add(dataItem, false);
+                // An existing row with this key is rewritten; a new row is added only for a new key.
+                var res = realm.All<DataItem>().Where(k => k.Key == key).FirstOrDefault() ?? realm.Add(dataItem, false);
 
-                // Looks up the first row with this key, which may be an older row than the one
-                // just added, since duplicate keys accumulate.
+                // Looks up the first row with this key, the one GetValue reads.
                 var storedItem = realm.All<DataItem>().Where(k => k.Key == res.Key).FirstOrDefault();
                 storedItem.Key = key;
                 // Serializing the already-serialized string wraps it in quotes and escapes it;

@@ -77,9 +77,11 @@ namespace FenraLix.SharedServices
 
 
             NavigationServices.SMAPushMessageInbox inbox = new NavigationServices.SMAPushMessageInbox(_cacheHelper, "pushmessages");
-            // The shared inbox is reset, so scheduling classes removes messages saved earlier,
-            // including assessment messages, and the same happens the other way round.
+            // The shared inbox is reset with only its other messages put back, so scheduling
+            // classes replaces the class messages and keeps the assessment ones, and the other way round.
+            var otherMessages = inbox.InboxMessages?.Value.Where(x => x.ClassStartDate == null).ToList();
             inbox.Reset();
+            otherMessages?.ForEach(inbox.AddNewPushMessage);
 
             foreach (var cls in _classes)
             {
@@ -215,7 +217,9 @@ namespace FenraLix.SharedServices
             }
 
             NavigationServices.SMAPushMessageInbox inbox = new NavigationServices.SMAPushMessageInbox(_cacheHelper, "pushmessages");
+            var otherMessages = inbox.InboxMessages?.Value.Where(x => x.AssessmentStartDate == null).ToList();
             inbox.Reset();
+            otherMessages?.ForEach(inbox.AddNewPushMessage);
             
 
             foreach (var assessment in _assessments)
